@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class levelBoxScript : MonoBehaviour
+{
+	public int LevelId;
+	
+}
