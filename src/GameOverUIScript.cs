@@ -238,7 +238,7 @@ public class GameOverUIScript : MonoBehaviourEx {
 		// before uploading.
 		string[] moveDump = GridManager.Instance.GetMoveRecordDump().ToArray();
 		string data = string.Join("|", moveDump);
-		data = EM.Julius(data, isEncoding:true);
+		data = EM.Julius(data, encode:true);
 		data = string.Format("<moves>{0}</moves>", data);
 		cameraScript cam = tk2dCamera.inst.GetComponent<cameraScript>();
 		// Started on the camera's coroutine runner so leaving this screen with StopAllCoroutines

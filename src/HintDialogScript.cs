@@ -133,6 +133,7 @@ public class HintDialogScript : DialogBase {
 			if (listManager.CurrentChapter != null) {
 				if (!listManager.CurrentLevel.HintHasBeenViewed) {
 					listManager.CurrentChapter.RemainingHints--;
+					listManager.CurrentChapter.HintsUsed++;
 				}
 				listManager.CurrentLevel.HintHasBeenViewed = true;
 			}

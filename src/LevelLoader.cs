@@ -182,7 +182,7 @@ public class LevelLoader
             }
             else
             {
-                gm.EraseEntity(snake);
+                gm.DeleteEntity(snake);
             }
         }
         return null;

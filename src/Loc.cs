@@ -73,8 +73,7 @@ public static class Loc {
 			if(keyMatch) {
 				// new id
 					if(line.Contains("|")) {
-						// Keeps the | itself, so the stored key starts with it.
-						line = line.Substring(line.IndexOf("|"));
+						line = line.Substring(0, line.IndexOf("|"));
 					}
 					thisKey = line.Trim();
 			} else {

@@ -89,9 +89,9 @@ public class badgePopupScript : MonoBehaviourEx
 			ShowNextBadgeFromQueue();
 		}
 		else {
+			isShowing = false;
 			callback();
 		}
-		isShowing = true;
 		Destroy(gameObject, 0.5f);
 	}
 	

@@ -111,7 +111,7 @@ public class leaderboardPanelScript : MonoBehaviour {
 		// Shows a single loading row until SaveLBData replaces the list.
 		isLoading = true;
 		entries.Clear();
-		listBox.Initialize(1, 50, extents);
+		listBox.Initialize(1, 50, extents, false);
 		listBox.ReturnToTop();
 		
 		// Cycles daily to weekly to all-time and back; the button shows the next board, not the
@@ -140,7 +140,7 @@ public class leaderboardPanelScript : MonoBehaviour {
 		
 		isLoading = false;
 		// Row 0 is the title, so rows = entries + 1 and row n shows entries[n-1].
-		listBox.Initialize(entries.Count + 1, 50, extents);
+		listBox.Initialize(entries.Count + 1, 50, extents, false);
 		listBox.ReturnToTop();
 		listBox.BobDown();
 	}

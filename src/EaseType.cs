@@ -1,0 +1,11 @@
+public enum EaseType
+{
+	linear,
+	easeOutQuad,
+	easeOutCubic,
+	easeOutQuint,
+	easeOutExpo,
+	easeOutBack,
+	easeInOutBack,
+	easeInOutBounce,
+}

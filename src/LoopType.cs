@@ -1,0 +1,6 @@
+public enum LoopType
+{
+	none,
+	loop,
+	pingPong,
+}

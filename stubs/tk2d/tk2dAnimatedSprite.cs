@@ -1,0 +1,52 @@
+// Stand-in for 2D Toolkit's tk2dAnimatedSprite (tk2d 1.x): plays and stops clips by name or id, showing no frames.
+using System.Collections.Generic;
+
+public class tk2dAnimatedSprite : tk2dSprite
+{
+	// One id per clip name, shared by every animated sprite, since the stand-in has no clip library.
+	static readonly Dictionary<string, int> clipIdsByName = new Dictionary<string, int>();
+
+	int clipId;
+	bool playing;
+
+	// Host-facing: whether a clip is playing (Play starts one, Stop ends it).
+	public bool Playing
+	{
+		get { return playing; }
+	}
+
+	public void Play()
+	{
+		Play(clipId);
+	}
+
+	public void Play(string name)
+	{
+		Play(GetClipIdByName(name));
+	}
+
+	public void Play(int clipId)
+	{
+		this.clipId = clipId;
+		playing = true;
+	}
+
+	public void Stop()
+	{
+		playing = false;
+	}
+
+	public int GetClipIdByName(string name)
+	{
+		lock (clipIdsByName)
+		{
+			int id;
+			if (!clipIdsByName.TryGetValue(name, out id))
+			{
+				id = clipIdsByName.Count;
+				clipIdsByName[name] = id;
+			}
+			return id;
+		}
+	}
+}
