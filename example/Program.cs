@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -36,7 +35,7 @@ public static class Program
             Console.WriteLine("> " + line.Trim());
             try
             {
-                Run(words, line.Trim().Substring(words[0].Length).Trim());
+                Run(line);
             }
             catch (Exception e)
             {
@@ -45,15 +44,17 @@ public static class Program
         }
     }
 
-    static void Run(string[] words, string rest)
+    public static void Run(string line)
     {
+        string[] words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+        string rest = line.Trim().Substring(words[0].Length).Trim();
         switch (words[0])
         {
             case "wait":
                 Frames((int)Math.Max(1, Math.Round(Number(words[1]) / Step)));
                 break;
             case "press":
-                Press(words[1], words.Length > 2 ? words[2] : null);
+                Scenes.Press(words[1], words.Length > 2 ? words[2] : null);
                 break;
             case "mouse":
                 Input.SetMousePosition(new Vector3(Number(words[2]), Number(words[3]), 0));
@@ -61,6 +62,7 @@ public static class Program
                 {
                     Input.SetMouseButton(0, words[1] == "down");
                 }
+                Frames(1);
                 break;
             case "drag":
                 Drag(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4]));
@@ -114,54 +116,6 @@ public static class Program
         Input.SetMousePosition(new Vector3(x2, y2, 0));
         Input.SetMouseButton(0, false);
         Frames(1);
-    }
-
-    static void Press(string path, string message)
-    {
-        GameObject go = GameObject.Find(path);
-        if (go == null)
-        {
-            Console.WriteLine("host: no active object " + path);
-            return;
-        }
-        tk2dButton button = go.GetComponent<tk2dButton>();
-        if (!button.enabled)
-        {
-            Console.WriteLine("host: button disabled " + path);
-            return;
-        }
-        button.Press();
-        if (message == null)
-        {
-            return;
-        }
-        GameObject receiver = null;
-        for (Transform t = go.transform; t != null && receiver == null; t = t.parent)
-        {
-            receiver = Receives(t.gameObject, message) ? t.gameObject : null;
-        }
-        receiver = receiver ?? Scenes.ButtonTarget(go);
-        if (receiver == null || !Receives(receiver, message))
-        {
-            Console.WriteLine("host: no receiver for " + message);
-            return;
-        }
-        receiver.SendMessage(message);
-    }
-
-    static bool Receives(GameObject go, string message)
-    {
-        foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
-        {
-            for (Type t = script.GetType(); t != null; t = t.BaseType)
-            {
-                if (t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Any(m => m.Name == message))
-                {
-                    return true;
-                }
-            }
-        }
-        return false;
     }
 
     static void Show(GameObject go, int depth)

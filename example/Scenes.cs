@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -49,7 +51,13 @@ public static class Scenes
         Engine.RegisterPrefab("KongregateProxy", typeof(kongregateProxy));
         Engine.RegisterPrefab("vcBuyPopup", typeof(vcBuyPopupScript));
 
-        audioMgr audio = ((GameObject)Resources.Load("AudioManager")).GetComponent<audioMgr>();
+        Part("ErrorDialog", "exitButton").AddComponent<tk2dButton>();
+        for (int i = 1; i <= 3; i++)
+        {
+            Part("LevelBox", "stars/star" + i).AddComponent<tk2dSprite>();
+        }
+
+        audioMgr audio = Part("AudioManager", "").GetComponent<audioMgr>();
         audio.hitAudioClip = Clip("hitAudioClip");
         audio.wooshClip = Clip("wooshClip");
         audio.bgmClip = Clip("bgmClip");
@@ -62,18 +70,77 @@ public static class Scenes
     }
 
     /// <summary>
-    /// The object a button's message goes to when no object up its path has a receiver, as the
-    /// button's target in the scene; null if it has none.
+    /// A tk2d button press: fires the button's events, then sends the message to the nearest object
+    /// up the path with a receiver, else to the button's target in the scene. A path may end in
+    /// "#n" for the n-th active child of that name. False, with the reason printed, if nothing was
+    /// pressed or received.
     /// </summary>
-    public static GameObject ButtonTarget(GameObject button)
+    public static bool Press(string path, string message = null)
     {
-        GameObject target;
-        return buttonTargets.TryGetValue(button, out target) ? target : null;
+        GameObject go = Find(path);
+        if (go == null || !go.GetComponent<tk2dButton>().enabled)
+        {
+            Console.WriteLine("host: no active button " + path);
+            return false;
+        }
+        go.GetComponent<tk2dButton>().Press();
+        if (message == null)
+        {
+            return true;
+        }
+        GameObject receiver = null;
+        for (Transform t = go.transform; t != null && receiver == null; t = t.parent)
+        {
+            receiver = Receives(t.gameObject, message) ? t.gameObject : null;
+        }
+        if (receiver == null && buttonTargets.TryGetValue(go, out receiver) && !Receives(receiver, message))
+        {
+            receiver = null;
+        }
+        if (receiver == null)
+        {
+            Console.WriteLine("host: no receiver for " + message);
+            return false;
+        }
+        receiver.SendMessage(message);
+        return true;
+    }
+
+    static GameObject Find(string path)
+    {
+        int hash = path.LastIndexOf('#');
+        int slash = path.LastIndexOf('/');
+        if (hash < 0 || slash < 0)
+        {
+            return GameObject.Find(path);
+        }
+        GameObject parent = GameObject.Find(path.Substring(0, slash));
+        string name = path.Substring(slash + 1, hash - slash - 1);
+        int n = int.Parse(path.Substring(hash + 1));
+        return parent == null ? null : Enumerable.Range(0, parent.transform.childCount)
+            .Select(i => parent.transform.GetChild(i).gameObject)
+            .Where(c => c.name == name && c.activeInHierarchy).ElementAtOrDefault(n - 1);
+    }
+
+    static bool Receives(GameObject go, string message)
+    {
+        foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
+        {
+            for (Type t = script.GetType(); t != null; t = t.BaseType)
+            {
+                if (t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Any(m => m.Name == message))
+                {
+                    return true;
+                }
+            }
+        }
+        return false;
     }
 
     static void LoadMainMenu()
     {
         GameObject cam = Camera();
+        GameObject home = Button(cam, "UpperLeftAnchor/HomeButton", 60, -60);
         GameObject center = cam.transform.Find("CenterAnchor").gameObject;
         Backgrounds(center);
         Sprite(center, "transitionWash", 0, 0, -4);
@@ -107,6 +174,7 @@ public static class Scenes
         Sprite(map, "map_background", 0, 0, 1);
         Text(map, "worldName", 0, 330);
         GameObject info = Sprite(map, "infoPanel", 0, 20000, -1);
+        info.AddComponent<BoxCollider>().size = new Vector3(600, 400, 1);
         Text(info, "name", 0, 150);
         Text(info, "levels", 0, 110);
         GameObject locked = Make(info, "locked");
@@ -133,13 +201,11 @@ public static class Scenes
         Text(Button(settings, "ToggleSoundButton/Button", 0, 100), "text", 0, 0);
         Text(Button(settings, "ToggleMusicButton/Button", 0, 0), "text", 0, 0);
         Text(settings, "versionText", 0, -330);
-        Button(settings, "ThanksButton", -150, -150);
-        Button(settings, "FeedbackButton", 150, -150);
         string[] debugItems = { "ClearScores", "UnlockLevels", "ClearManifest", "GrantSomeBadges", "Add1000Points",
-            "Subtract1000Points", "ClearDownloadLevels", "ClearLocalLevels", "ResetHintCount", "Exit" };
+            "Subtract1000Points", "ClearDownloadLevels", "ClearLocalLevels", "ResetHintCount", "Thanks", "Feedback", "Exit" };
         for (int i = 0; i < debugItems.Length; i++)
         {
-            Button(settings, "debugItems/" + debugItems[i] + "Button", 400, 300 - 60 * i);
+            Button(settings, "debugItems/" + debugItems[i] + "Button", 400, 330 - 55 * i);
         }
 
         GameObject badges = Panel(center, "BadgesPanel", typeof(badgesPanelScript));
@@ -192,9 +258,7 @@ public static class Scenes
         Sprite(demo, "2/background/dude/eyes", 0, 20);
         Text(demo, "2/background/handtext", 0, 0);
 
-        Target(Button(cam, "UpperLeftAnchor/HomeButton", 60, -60), plain);
-        Text(cam, "LowerLeftAnchor/earnings/earningsText", 80, 40);
-
+        Target(home, plain);
         Make(null, "mainMenu", typeof(mainMenuScript));
     }
 
@@ -223,7 +287,6 @@ public static class Scenes
         At(adude, 120, 120, -1);
         Make(adude, "zzzs", typeof(tk2dAnimatedSprite));
         Sprite(adude, "accessory", 0, 0);
-        Text(cam, "LowerLeftAnchor/earnings/earningsText", 80, 40);
 
         GameObject top = cam.transform.Find("TopCenterAnchor").gameObject;
         Text(top, "LevelNameText", 0, -120);
@@ -239,7 +302,7 @@ public static class Scenes
         GameObject hints = Make(top, "hintButtons");
         Text(hints, "showingHintsText", 0, -200);
         Text(hints, "tapPromptText", 0, -250);
-        Button(hints, "endButton", 300, -250).AddComponent<BoxCollider>();
+        Button(hints, "endButton", 300, -250).AddComponent<BoxCollider>().size = new Vector3(120, 60, 1);
 
         GameObject lower = cam.transform.Find("LowerCenterAnchor").gameObject;
         Text(lower, "buttonHints/labels", 0, 100);
@@ -271,7 +334,7 @@ public static class Scenes
         Button(gameOver, "buttons/RetryButton", 70, -250);
         Button(gameOver, "buttons/NextButton", 200, -250);
 
-        GameObject hint = Dialog(center, "HintDialog", typeof(HintDialogScript));
+        GameObject hint = Dialog(center, "HintDialog", typeof(HintDialogScript), 500, 400);
         Text(hint, "description", 0, 100);
         Text(Button(hint, "SeeHintButton", 0, 0), "text", 0, 0);
         Button(hint, "HowToPlayButton", 0, -80);
@@ -279,33 +342,33 @@ public static class Scenes
         Button(hint, "noMoreHints/BuyMoreIAPButton", 100, -40);
         Text(hint, "message", 0, -150);
 
-        GameObject help = Dialog(center, "HelpDialog", typeof(HelpDialogScript));
+        GameObject help = Dialog(center, "HelpDialog", typeof(HelpDialogScript), 600, 500);
         Make(help, "pages");
         Sprite(Button(help, "OKButton", 0, -200), "overlay", 0, 0, -0.1f);
 
-        GameObject itemAdd = Dialog(center, "ItemAddDialog", typeof(ItemAddScript));
+        GameObject itemAdd = Dialog(center, "ItemAddDialog", typeof(ItemAddScript), 500, 600);
         List(itemAdd, itemAdd, "ChumpySetItem", "ChumpySelected");
         foreach (string box in new[] { "isDudCheckBox", "horizCheckBox", "vertCheckBox" })
         {
             Button(itemAdd, box, 200, 0).AddComponent<checkboxScript>();
         }
 
-        GameObject designer = Dialog(center, "DesignerMenu", typeof(DesignerMenuScript));
+        GameObject designer = Dialog(center, "DesignerMenu", typeof(DesignerMenuScript), 300, 400);
         string[] designerItems = { "Save", "Submit", "DeleteLevel", "GotoMainMenu" };
         for (int i = 0; i < designerItems.Length; i++)
         {
             Button(designer, designerItems[i] + "Button", 0, 120 - 80 * i);
         }
 
-        GameObject fileSave = Dialog(center, "FileSaveDialog", typeof(FileSaveScript));
+        GameObject fileSave = Dialog(center, "FileSaveDialog", typeof(FileSaveScript), 400, 300);
         Text(fileSave, "ErrorMessageText", 0, 60).renderer.enabled = false;
         Button(fileSave, "SaveButton", 0, -80);
 
-        GameObject submit = Dialog(center, "SubmitDialog", typeof(SubmitScript));
+        GameObject submit = Dialog(center, "SubmitDialog", typeof(SubmitScript), 400, 300);
         Text(submit, "ErrorMessageText", 0, 60).renderer.enabled = false;
         Button(submit, "SubmitButton", 0, -80);
 
-        GameObject context = Dialog(center, "ContextMenu", typeof(ContextMenuScript));
+        GameObject context = Dialog(center, "ContextMenu", typeof(ContextMenuScript), 200, 150);
         Button(context, "RotateButton", 0, 30);
         Button(context, "DeleteButton", 0, -30);
     }
@@ -315,7 +378,6 @@ public static class Scenes
         GameObject cam = Camera(typeof(sceneScript));
         GameObject container = Make(cam, "CenterAnchor/Container", typeof(tk2dSlicedSprite));
         List(container, cam, "SetItem", "ItemSelected");
-        Text(cam, "LowerLeftAnchor/earnings/earningsText", 80, 40);
     }
 
     static GameObject Camera(params Type[] scripts)
@@ -331,6 +393,7 @@ public static class Scenes
         At(Make(cam, "LowerCenterAnchor"), width / 2, 0, 100);
         At(Make(cam, "LowerLeftAnchor"), 0, 0, 100);
         At(Make(cam, "UpperLeftAnchor"), 0, height, 100);
+        Text(cam, "LowerLeftAnchor/earnings/earningsText", 80, 40);
         return cam;
     }
 
@@ -346,9 +409,11 @@ public static class Scenes
         return Make(center, name, typeof(panelScript), script);
     }
 
-    static GameObject Dialog(GameObject center, string name, Type script)
+    static GameObject Dialog(GameObject center, string name, Type script, float w, float h)
     {
-        GameObject dialog = Make(center, name, typeof(tk2dSlicedSprite), script);
+        GameObject dialog = Make(center, name, typeof(tk2dSlicedSprite), typeof(BoxCollider), script);
+        dialog.GetComponent<tk2dSlicedSprite>().dimensions = new Vector2(w, h);
+        dialog.GetComponent<BoxCollider>().size = new Vector3(w, h, 1);
         At(dialog, 0, 0, -2);
         return dialog;
     }
@@ -410,6 +475,11 @@ public static class Scenes
     static void Target(GameObject button, GameObject target)
     {
         buttonTargets[button] = target;
+    }
+
+    static GameObject Part(string prefab, string path)
+    {
+        return ((GameObject)Resources.Load(prefab)).transform.Find(path).gameObject;
     }
 
     static AudioClip Clip(string name)

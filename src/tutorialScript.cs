@@ -75,7 +75,7 @@ public class tutorialScript : MonoBehaviour {
         messageText.Commit();
 
         AnimUtil.SetAlpha(messageTrans, 0f);
-        Util.UpdateText(messageText, "$tutorial.message1|Hi, I am franz!", 0.9f);
+        Util.UpdateText(messageText, Loc.T("$tutorial.message1|Hi, I am franz!"), 0.9f);
         StartCoroutine(AnimUtil.coFade(messageTrans, 0f, 1f, 0.3f));
 
 
@@ -93,7 +93,7 @@ public class tutorialScript : MonoBehaviour {
         audioMgr.inst.PlayAudio("piecePlaceClip");
         yield return StartCoroutine(AnimUtil.coFade(messageTrans, 1f, 0f, 0.3f));
 
-        Util.UpdateText(messageText, "$tutorial.message2|Help me get my rock home!", 0.7f);
+        Util.UpdateText(messageText, Loc.T("$tutorial.message2|Help me get my rock home!"), 0.7f);
         foxSprite.Play("talk");
         yield return StartCoroutine(AnimUtil.coFade(messageTrans, 0f, 1f, 0.3f));
 
@@ -170,7 +170,7 @@ public class tutorialScript : MonoBehaviour {
             if (messageText.color.a == 1) {
                 yield return StartCoroutine(AnimUtil.coFade(textGO.transform, 1f, 0f, 0.3f));
             }
-            Util.UpdateText(text, messages[i], 0.45f);
+            Util.UpdateText(text, Loc.T(messages[i]), 0.45f);
             StartCoroutine(AnimUtil.coFade(textGO.transform, 0f, 1f, 0.3f));
             avatar.DoAction(avatarController.FoxAction.talk);
             if (i == 0)
@@ -181,7 +181,7 @@ public class tutorialScript : MonoBehaviour {
 
         var goalLabel = Instantiate(Resources.Load("ArrowLabel")) as GameObject;
         var text2 = goalLabel.transform.FindChild("text").GetComponent<tk2dTextMesh>();
-        Util.UpdateText(text2, "$tutorial.goal|goal!", 0.7f);
+        Util.UpdateText(text2, Loc.T("$tutorial.goal|goal!"), 0.7f);
         goalLabel.transform.parent = transform;
 
         // Relies on the tutorial level having an object named goal_1.
