@@ -17,12 +17,12 @@ public static class FacebookAndroid
 	public static void login()
 	{
 		Debug.Log("FacebookAndroid.login: no session in the stand-in");
-		FacebookManager.RaiseLoginFailed("no session in the stand-in");
+		PluginEvents.Later(() => FacebookManager.RaiseLoginFailed("no session in the stand-in"));
 	}
 
 	public static void showDialog(string dialogType, Dictionary<string, string> parameters)
 	{
 		Debug.Log("FacebookAndroid.showDialog " + dialogType + ": no session in the stand-in");
-		FacebookManager.RaiseDialogFailed("no session in the stand-in");
+		PluginEvents.Later(() => FacebookManager.RaiseDialogFailed("no session in the stand-in"));
 	}
 }

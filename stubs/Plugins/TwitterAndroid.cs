@@ -21,12 +21,12 @@ public static class TwitterAndroid
 	public static void showLoginDialog()
 	{
 		Debug.Log("TwitterAndroid.showLoginDialog: no login in the stand-in");
-		TwitterAndroidManager.RaiseLoginDidFail("no login in the stand-in");
+		PluginEvents.Later(() => TwitterAndroidManager.RaiseLoginDidFail("no login in the stand-in"));
 	}
 
 	public static void postUpdate(string update)
 	{
 		Debug.Log("TwitterAndroid.postUpdate: not logged in");
-		TwitterAndroidManager.RaiseRequestFailed("not logged in");
+		PluginEvents.Later(() => TwitterAndroidManager.RaiseRequestFailed("not logged in"));
 	}
 }

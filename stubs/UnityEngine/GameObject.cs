@@ -64,7 +64,8 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             Component c = Existing(type);
-            if (c != null || destroyed || !Engine.IsStandInKind(type)) return c;
+            // A text mesh object has no sprite part standing in for it (AnimUtil tries the sprite first).
+            if (c != null || destroyed || !Engine.IsStandInKind(type) || typeof(tk2dBaseSprite).IsAssignableFrom(type) && Existing(typeof(tk2dTextMesh)) != null) return c;
             return AddComponent(Engine.ConcreteKind(type));
         }
 
