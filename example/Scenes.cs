@@ -303,6 +303,7 @@ public static class Scenes
         Text(hints, "showingHintsText", 0, -200);
         Text(hints, "tapPromptText", 0, -250);
         Button(hints, "endButton", 300, -250).AddComponent<BoxCollider>().size = new Vector3(120, 60, 1);
+        Target(hints.transform.Find("endButton").gameObject, view);
 
         GameObject lower = cam.transform.Find("LowerCenterAnchor").gameObject;
         Text(lower, "buttonHints/labels", 0, 100);

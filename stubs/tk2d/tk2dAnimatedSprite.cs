@@ -15,6 +15,12 @@ public class tk2dAnimatedSprite : tk2dSprite
 		get { return playing; }
 	}
 
+	// Host-facing: the name of the clip last set to play.
+	public string ClipName
+	{
+		get { lock (clipIdsByName) { foreach (var kv in clipIdsByName) if (kv.Value == clipId) return kv.Key; return null; } }
+	}
+
 	public void Play()
 	{
 		Play(clipId);
