@@ -31,7 +31,8 @@ namespace UnityEngine
             }
         }
 
-        public static string absoluteURL { get { return ""; } }
+        // The web page the player runs in (UNITY_ABSOLUTE_URL); none by default.
+        public static string absoluteURL { get { return Environment.GetEnvironmentVariable("UNITY_ABSOLUTE_URL") ?? ""; } }
         public static bool isWebPlayer { get { return false; } }
         public static string loadedLevelName { get; internal set; } = "";
 

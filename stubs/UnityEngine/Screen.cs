@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Screen and SystemInfo (Unity 4 API): sizes from UNITY_SCREEN_WIDTH/HEIGHT, a stable device id.
+// Stand-in for UnityEngine's Screen and SystemInfo (Unity 4 API): sizes from UNITY_SCREEN_WIDTH/HEIGHT, a stable device id, the device model from UNITY_DEVICE_MODEL.
 using System;
 using System.Security.Cryptography;
 using System.Text;
@@ -24,6 +24,6 @@ namespace UnityEngine
             get { return Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName))).ToLowerInvariant(); }
         }
 
-        public static string deviceModel { get { return "PC (" + Environment.OSVersion.Platform + ")"; } }
+        public static string deviceModel { get { return Environment.GetEnvironmentVariable("UNITY_DEVICE_MODEL") ?? "PC (" + Environment.OSVersion.Platform + ")"; } }
     }
 }
