@@ -204,6 +204,7 @@ public class GameOverUIScript : MonoBehaviourEx {
 		// Savings are updated before the total text is read so the label includes this level's
 		// earnings.
 		ScoreManager.AddToSavings(windebt);
+		RegisterHighScoreWith3rdPartyProviders(ScoreManager.GrossSavings);
 		
 		Util.UpdateText(transform.FindChild("frame/text/progressText").GetComponent<tk2dTextMesh>(), 
 			Loc.T("$GameOver.progress|level {0} of {1}", (1 + listManager.LevelIndex), listManager.Levels.Count));

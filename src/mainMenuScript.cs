@@ -61,6 +61,7 @@ public class mainMenuScript : MonoBehaviourEx {
             
             Step1_GetGlobaManifest();
             DoBootMetrics();
+            Util.SetupGlobalErrorHandler();
 
             DoCustomExternalInitizations();
             CopyBakedInLevelsLocal();

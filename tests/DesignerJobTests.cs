@@ -174,12 +174,11 @@ public class DesignerJobTests : GameSession
     [Fact]
     public void ErrorsAreReportedToTheServerOnceEachOnceTheHandlerIsInstalled()
     {
-        Boot();
         string fault = "a script fault " + Guid.NewGuid();
         string printed = Printed(() =>
         {
             Debug.LogError("before " + fault);
-            Util.SetupGlobalErrorHandler();
+            Boot();
             Debug.LogError(fault);
             Debug.LogError(fault);
             Wait(0.1f);
@@ -191,16 +190,17 @@ public class DesignerJobTests : GameSession
     [Fact]
     public void OnAKongregatePageTheProxyInitsTheApiAndSubmitsScores()
     {
-        Environment.SetEnvironmentVariable("UNITY_ABSOLUTE_URL", "http://www.kongregate.com/games/example/rock-slide");
+        Environment.SetEnvironmentVariable("UNITY_ABSOLUTE_URL", "http://www.kongregate.com/games/example/game");
         string printed = Printed(() =>
         {
             Boot();
             Engine.Broadcast("OnKongregateAPILoaded", "user info");
-            // Nothing in the game calls the score submission (GameOverUIScript.RegisterHighScoreWith3rdPartyProviders).
-            Find("KongregateProxy").GetComponent<kongregateProxy>().RegisterHighScore(1234);
+            Do("press " + Center + "PlainMenu/PlayButton PlayHandler", "wait 2",
+               "press " + Center + "DifficultyChoicePanel/easyButton EasyHandler", "wait 14",
+               "drag 416 384 544 384", "wait 8");
         });
         Assert.Contains("Application.ExternalEval if(typeof(kongregateUnitySupport)", printed);
-        Assert.Contains("Application.ExternalCall kongregate.stats.submit(Score, 1234)", printed);
+        Assert.Contains("Application.ExternalCall kongregate.stats.submit(Score, 300)", printed);
         Assert.False(Logged("GameCircle"));
     }
 

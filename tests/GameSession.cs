@@ -26,11 +26,28 @@ public abstract class GameSession : IDisposable
         Environment.SetEnvironmentVariable("HTTP_PROXY", withServer ? server.Urls.First() : "http://127.0.0.1:9");
         Engine.LoadScene = Scenes.Load;
         Scenes.RegisterPrefabs();
+        ResetGame();
+    }
+
+    /// <summary>The game's statics that outlive a scene: each test starts as a fresh launch.</summary>
+    protected static void ResetGame()
+    {
+        Settings.HasSplashBeenShown = false;
+        Settings.PanelToJumpTo = null;
+        Settings.IsDesignMode = false;
+        sceneScript.LoadAuthoredLevels = false;
+        badgePopupScript.isShowing = false;
+        listManager.Chapters.Clear();
+        listManager.Levels.Clear();
+        listManager.ChapterIndex = 0;
+        listManager.LevelIndex = 0;
+        BadgeManager.badges.Clear();
     }
 
     public virtual void Dispose()
     {
         Engine.Reset();
+        ResetGame();
         server?.DisposeAsync().AsTask().Wait();
         Environment.SetEnvironmentVariable("HTTP_PROXY", null);
         Environment.SetEnvironmentVariable("UNITY_PLATFORM", null);

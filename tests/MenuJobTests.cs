@@ -18,7 +18,6 @@ public class MenuJobTests : GameSession
 
     public MenuJobTests()
     {
-        ResetGameStatics();
         messageCount = Settings.messages.Count;
     }
 
@@ -26,21 +25,7 @@ public class MenuJobTests : GameSession
     {
         // Each boot puts the manifest's tips in front of the messages.
         Settings.messages.RemoveRange(0, Settings.messages.Count - messageCount);
-        ResetGameStatics();
         base.Dispose();
-    }
-
-    // Game statics that outlive a scene: each test starts as a fresh launch.
-    static void ResetGameStatics()
-    {
-        Settings.HasSplashBeenShown = false;
-        Settings.PanelToJumpTo = null;
-        listManager.Chapters.Clear();
-        listManager.Levels.Clear();
-        listManager.ChapterIndex = 0;
-        listManager.LevelIndex = 0;
-        BadgeManager.badges.Clear();
-        badgePopupScript.isShowing = false;
     }
 
     static string Panel { get { return panelScript.CurrentPanelName; } }
@@ -400,7 +385,7 @@ public class MenuJobTests : GameSession
 
         Engine.Reset();
         Scenes.RegisterPrefabs();
-        ResetGameStatics();
+        ResetGame();
         Boot();
         Press(Menu + "SettingsButton", "SettingsHandler");
         Wait(0.5f);

@@ -256,12 +256,6 @@ public abstract class PanelSession : GameSession
 
     protected PanelSession(string platform = null) : base(platform: platform)
     {
-        Settings.HasSplashBeenShown = false;
-        Settings.PanelToJumpTo = null;
-        Settings.IsDesignMode = false;
-        sceneScript.LoadAuthoredLevels = false;
-        badgePopupScript.isShowing = false;
-        listManager.ChapterIndex = 0;
         Console.SetOut(console);
     }
 

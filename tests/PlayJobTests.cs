@@ -15,14 +15,6 @@ public class PlayJobTests : GameSession
     const string Hud = "tk2dCamera/LowerCenterAnchor/";
     const string Stars = "tk2dCamera/TopCenterAnchor/ProgressIndicator/";
 
-    // Settings keeps the splash flag and the panel to jump to between tests: each test starts the game anew.
-    public PlayJobTests()
-    {
-        Settings.HasSplashBeenShown = false;
-        Settings.PanelToJumpTo = null;
-        badgePopupScript.isShowing = false;
-    }
-
     [Fact]
     public void TutorialTeachesTheFirstFlickThenHandsOverPlay()
     {
