@@ -8,7 +8,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
-        public AnimationClip clip { get; set; }
+        public AnimationClip clip { get; }
         public bool isPlaying { get { return false; } }
 
         public AnimationState this[string name]

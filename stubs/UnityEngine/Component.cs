@@ -18,7 +18,6 @@ namespace UnityEngine
         public GUITexture guiTexture { get { return owner.guiTexture; } }
 
         public T GetComponent<T>() where T : Component { return owner.GetComponent<T>(); }
-        public T[] GetComponents<T>() where T : Component { return owner.GetComponents<T>(); }
 
         public void SendMessage(string methodName) { owner.SendMessage(methodName); }
         public void SendMessage(string methodName, SendMessageOptions options) { Engine.SendMessage(owner, methodName, null, false, options); }

@@ -18,7 +18,7 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
 
-        public Vector3 extents { get { return size * 0.5f; } set { size = value * 2f; } }
+        public Vector3 extents { get { return size * 0.5f; } }
     }
 
     public struct Ray

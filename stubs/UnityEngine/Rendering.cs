@@ -30,12 +30,12 @@ namespace UnityEngine
     {
         Mesh m;
 
-        public Mesh mesh { get { return m ?? (m = new Mesh()); } set { m = value; } }
+        public Mesh mesh { get { return m ?? (m = new Mesh()); } }
     }
 
     public sealed class Mesh : Object
     {
-        public Bounds bounds { get; set; }
+        public Bounds bounds { get; }
     }
 
     public class Material : Object
@@ -43,7 +43,6 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; }
 
         public Shader shader { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     public sealed class Shader : Object
@@ -69,7 +68,6 @@ namespace UnityEngine
         public int width { get; }
         public int height { get; }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
         public void Apply() { }
     }
 

@@ -1,8 +1,6 @@
 // Stand-in for UnityEngine's WWW and WWWForm (Unity 4 API): real HTTP through HttpClient, through HTTP_PROXY when set.
 using System;
 using System.Collections;
-using System.Collections.Generic;
-using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -18,19 +16,13 @@ namespace UnityEngine
 
         public WWW(string url) : this(url, null, null) { }
 
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-
         public WWW(string url, byte[] postData, Hashtable headers)
         {
-            this.url = url;
             task = Send(url, postData, headers);
         }
 
-        public string url { get; }
-        public bool isDone { get { return task.IsCompleted; } }
         public string error { get { Wait(); return failure; } }
         public string text { get { Wait(); return Encoding.UTF8.GetString(body); } }
-        public byte[] bytes { get { Wait(); return body; } }
 
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
 
@@ -79,18 +71,8 @@ namespace UnityEngine
 
     public sealed class WWWForm
     {
-        readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-
         public WWWForm() { headers["Content-Type"] = "application/x-www-form-urlencoded"; }
 
         public Hashtable headers { get; } = new Hashtable();
-
-        public byte[] data
-        {
-            get { return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value)))); }
-        }
-
-        public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
     }
 }

@@ -7,13 +7,6 @@ public class tk2dAnimatedSprite : tk2dSprite
 	static readonly Dictionary<string, int> clipIdsByName = new Dictionary<string, int>();
 
 	int clipId;
-	bool playing;
-
-	// Host-facing: whether a clip is playing (Play starts one, Stop ends it).
-	public bool Playing
-	{
-		get { return playing; }
-	}
 
 	// Host-facing: the name of the clip last set to play.
 	public string ClipName
@@ -34,12 +27,10 @@ public class tk2dAnimatedSprite : tk2dSprite
 	public void Play(int clipId)
 	{
 		this.clipId = clipId;
-		playing = true;
 	}
 
 	public void Stop()
 	{
-		playing = false;
 	}
 
 	public int GetClipIdByName(string name)
