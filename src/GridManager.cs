@@ -279,7 +279,7 @@ public class GridManager
         return turned;
     }
 
-    void PlaceEntity(Entity entity, Pair anchor, List<Pair> blocks)
+    public void PlaceEntity(Entity entity, Pair anchor, List<Pair> blocks)
     {
         EraseEntity(entity);
         entity.AbsoluteAnchorPosition = anchor;
@@ -436,12 +436,12 @@ public class GridManager
         Rotators.Remove(entity);
     }
 
-    bool IsOnBoard(Pair cell)
+    public bool IsOnBoard(Pair cell)
     {
         return cell.x >= 0 && cell.x < Settings.BoundaryWidth && cell.y >= 0 && cell.y < Settings.BoundaryHeight;
     }
 
-    int GetIndexFromPair(Pair cell)
+    public int GetIndexFromPair(Pair cell)
     {
         return cell.y * Settings.BoundaryWidth + cell.x;
     }

@@ -113,7 +113,7 @@ public class InputManagerDesign : MonoBehaviour
 
 		if (tapped == null || tapped.CellType == CellType.block)
 		{
-			if (IsOnBoard(touchStartLoc))
+			if (gm.IsOnBoard(touchStartLoc))
 				view.ToggleBlockAt(touchStartLoc);
 		}
 		else
@@ -135,33 +135,18 @@ public class InputManagerDesign : MonoBehaviour
 			Pair cell = rel + newAnchor;
 			Entity other = PieceAt(cell);
 
-			if (!IsOnBoard(cell) || (other != null && other != draggingItem))
+			if (!gm.IsOnBoard(cell) || (other != null && other != draggingItem))
 				return false;
 		}
 
-		gm.EraseEntity(draggingItem);
-		draggingItem.AbsoluteAnchorPosition = newAnchor;
-		gm.WriteEntityToCells(draggingItem);
-		// A piece leaving a rotator's cell gives it back to the rotator.
-		gm.RestoreOverwrittenRotators();
-
+		gm.PlaceEntity(draggingItem, newAnchor, draggingItem.RelativeBlockPositions);
 		view.MoveVisualsForDrag(draggingItem.Name);
 		return true;
 	}
 
 	Entity PieceAt(Pair cell)
 	{
-		foreach (int k in gm.CurrentCells.Keys)
-		{
-			if (gm.GetPairFromIndex(k) == cell)
-				return gm.CurrentCells[k];
-		}
-
-		return null;
-	}
-
-	bool IsOnBoard(Pair cell)
-	{
-		return cell.x >= 0 && cell.y >= 0 && cell.x < Settings.BoundaryWidth && cell.y < Settings.BoundaryHeight;
+		Entity piece;
+		return gm.IsOnBoard(cell) && gm.CurrentCells.TryGetValue(gm.GetIndexFromPair(cell), out piece) ? piece : null;
 	}
 }
