@@ -15,31 +15,14 @@ public class iTween : MonoBehaviour
 	static readonly Dictionary<string, Func<float, float>> eases = new Dictionary<string, Func<float, float>>
 	{
 		{ "linear", t => t },
-		{ "easeinquad", t => In(t, 2) },
 		{ "easeoutquad", t => Out(t, 2) },
 		{ "easeinoutquad", t => InOut(t, 2) },
-		{ "easeincubic", t => In(t, 3) },
 		{ "easeoutcubic", t => Out(t, 3) },
-		{ "easeinoutcubic", t => InOut(t, 3) },
-		{ "easeinquart", t => In(t, 4) },
-		{ "easeoutquart", t => Out(t, 4) },
-		{ "easeinoutquart", t => InOut(t, 4) },
-		{ "easeinquint", t => In(t, 5) },
 		{ "easeoutquint", t => Out(t, 5) },
-		{ "easeinoutquint", t => InOut(t, 5) },
-		{ "easeinsine", t => 1f - (float)Math.Cos(t * Math.PI / 2) },
-		{ "easeoutsine", t => (float)Math.Sin(t * Math.PI / 2) },
-		{ "easeinoutsine", t => (1f - (float)Math.Cos(t * Math.PI)) / 2f },
-		{ "easeinexpo", t => t <= 0f ? 0f : (float)Math.Pow(2, 10 * t - 10) },
 		{ "easeoutexpo", t => t >= 1f ? 1f : 1f - (float)Math.Pow(2, -10 * t) },
 		{ "easeinoutexpo", EaseInOutExpo },
-		{ "easeincirc", t => 1f - (float)Math.Sqrt(1 - t * t) },
-		{ "easeoutcirc", t => (float)Math.Sqrt(1 - (t - 1) * (t - 1)) },
-		{ "easeinback", t => (Overshoot + 1) * t * t * t - Overshoot * t * t },
 		{ "easeoutback", EaseOutBack },
 		{ "easeinoutback", EaseInOutBack },
-		{ "easeinbounce", t => 1f - EaseOutBounce(1f - t) },
-		{ "easeoutbounce", EaseOutBounce },
 		{ "easeinoutbounce", t => t < 0.5f ? (1f - EaseOutBounce(1f - 2f * t)) / 2f : (1f + EaseOutBounce(2f * t - 1f)) / 2f },
 	};
 
@@ -265,9 +248,7 @@ public class iTween : MonoBehaviour
 			break;
 		default:
 			Write(to);
-			finished = true;
-			tweens.Remove(this);
-			Destroy(this);
+			Remove();
 			Complete();
 			break;
 		}
@@ -404,11 +385,6 @@ public class iTween : MonoBehaviour
 		default:
 			return Loop.None;
 		}
-	}
-
-	static float In(float t, int power)
-	{
-		return (float)Math.Pow(t, power);
 	}
 
 	static float Out(float t, int power)
