@@ -1,17 +1,15 @@
 // Stand-in for 2D Toolkit's tk2dAnimatedSprite (tk2d 1.x): plays and stops clips by name or id, showing no frames.
-using System.Collections.Generic;
-
 public class tk2dAnimatedSprite : tk2dSprite
 {
-	// One id per clip name, shared by every animated sprite, since the stand-in has no clip library.
-	static readonly Dictionary<string, int> clipIdsByName = new Dictionary<string, int>();
+	// Shared by every animated sprite, since the stand-in has no clip library.
+	static readonly NameIds clipIds = new NameIds();
 
 	int clipId;
 
 	// Host-facing: the name of the clip last set to play.
 	public string ClipName
 	{
-		get { lock (clipIdsByName) { foreach (var kv in clipIdsByName) if (kv.Value == clipId) return kv.Key; return null; } }
+		get { return clipIds.Name(clipId); }
 	}
 
 	public void Play()
@@ -35,15 +33,6 @@ public class tk2dAnimatedSprite : tk2dSprite
 
 	public int GetClipIdByName(string name)
 	{
-		lock (clipIdsByName)
-		{
-			int id;
-			if (!clipIdsByName.TryGetValue(name, out id))
-			{
-				id = clipIdsByName.Count;
-				clipIdsByName[name] = id;
-			}
-			return id;
-		}
+		return clipIds.Id(name);
 	}
 }

@@ -13,7 +13,6 @@ public class tk2dCamera : MonoBehaviour
 	void Awake()
 	{
 		inst = this;
-		GetComponent<Camera>();
 	}
 
 	// The stand-in camera maps screen pixels to world units by itself, so there is no matrix to rebuild.
