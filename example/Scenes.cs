@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -91,9 +90,9 @@ public static class Scenes
         GameObject receiver = null;
         for (Transform t = go.transform; t != null && receiver == null; t = t.parent)
         {
-            receiver = Receives(t.gameObject, message) ? t.gameObject : null;
+            receiver = Engine.Receives(t.gameObject, message) ? t.gameObject : null;
         }
-        if (receiver == null && buttonTargets.TryGetValue(go, out receiver) && !Receives(receiver, message))
+        if (receiver == null && buttonTargets.TryGetValue(go, out receiver) && !Engine.Receives(receiver, message))
         {
             receiver = null;
         }
@@ -120,21 +119,6 @@ public static class Scenes
         return parent == null ? null : Enumerable.Range(0, parent.transform.childCount)
             .Select(i => parent.transform.GetChild(i).gameObject)
             .Where(c => c.name == name && c.activeInHierarchy).ElementAtOrDefault(n - 1);
-    }
-
-    static bool Receives(GameObject go, string message)
-    {
-        foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
-        {
-            for (Type t = script.GetType(); t != null; t = t.BaseType)
-            {
-                if (t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Any(m => m.Name == message))
-                {
-                    return true;
-                }
-            }
-        }
-        return false;
     }
 
     static void LoadMainMenu()

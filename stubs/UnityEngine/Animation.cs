@@ -8,7 +8,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
-        public AnimationClip clip { get; }
+        public AnimationClip clip { get { return null; } }
         public bool isPlaying { get { return false; } }
 
         public AnimationState this[string name]
@@ -17,7 +17,7 @@ namespace UnityEngine
             {
                 AnimationState s;
                 if (!states.TryGetValue(name, out s))
-                    states[name] = s = new AnimationState { clip = clip != null && clip.name == name ? clip : new AnimationClip { name = name } };
+                    states[name] = s = new AnimationState { clip = new AnimationClip { name = name } };
                 return s;
             }
         }
@@ -31,11 +31,11 @@ namespace UnityEngine
             foreach (AnimationClip.Binding b in s.clip.bindings)
             {
                 if (b.type != typeof(Transform) || b.curve.length == 0) continue;
-                Transform t = b.path.Length == 0 ? transform : transform.Find(b.path);
-                float v = b.curve.Evaluate(b.curve.keys[b.curve.length - 1].time);
                 string[] p = b.property.Split('.');
-                Vector3 value = p[0] == "localPosition" ? t.localPosition : p[0] == "localScale" ? t.localScale : t.localEulerAngles;
                 if (p.Length < 2) continue;
+                Transform t = b.path.Length == 0 ? transform : transform.Find(b.path);
+                float v = b.curve.keys[b.curve.length - 1].value;
+                Vector3 value = p[0] == "localPosition" ? t.localPosition : p[0] == "localScale" ? t.localScale : t.localEulerAngles;
                 if (p[1] == "x") value.x = v; else if (p[1] == "y") value.y = v; else value.z = v;
                 if (p[0] == "localPosition") t.localPosition = value;
                 else if (p[0] == "localScale") t.localScale = value;

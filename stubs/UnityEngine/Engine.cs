@@ -160,7 +160,7 @@ namespace UnityEngine
         {
             return type.Assembly == typeof(Engine).Assembly && type != typeof(Component) && type != typeof(Behaviour)
                 && type != typeof(MonoBehaviour) && type != typeof(Transform) && type != typeof(GUIText) && type != typeof(GUITexture)
-                && type != typeof(GUIElement) && type.Name != "tk2dCamera" && type.Name != "iTween" && ConcreteKind(type) != null;
+                && type != typeof(GUIElement) && type != typeof(tk2dCamera) && type != typeof(iTween) && ConcreteKind(type) != null;
         }
 
         internal static Type ConcreteKind(Type type)
@@ -422,6 +422,12 @@ namespace UnityEngine
                 Write("SendMessage " + name + " has no receiver!", "", LogType.Error);
         }
 
+        // Host-facing: whether one of the object's scripts has a method that SendMessage(message) would call.
+        public static bool Receives(GameObject go, string message)
+        {
+            return go.GetComponents<MonoBehaviour>().Any(mb => FindMethod(mb.GetType(), message, false) != null);
+        }
+
         static void Each(string message)
         {
             foreach (MonoBehaviour mb in behaviours.ToArray())
@@ -509,7 +515,7 @@ namespace UnityEngine
                 if (co.owner == (object)mb) co.done = true;
         }
 
-        internal static void StopInactiveCoroutines(GameObject go)
+        internal static void StopInactiveCoroutines()
         {
             foreach (Coroutine co in coroutines)
                 if (co.owner.destroyed || !co.owner.gameObject.activeInHierarchy) co.done = true;

@@ -50,7 +50,7 @@ namespace UnityEngine
             if (activeSelf == value) return;
             activeSelf = value;
             if (value) Engine.AwakeTree(this);
-            else Engine.StopInactiveCoroutines(this);
+            else Engine.StopInactiveCoroutines();
         }
 
         internal Component Existing(Type type)

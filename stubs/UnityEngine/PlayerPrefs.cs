@@ -29,8 +29,7 @@ namespace UnityEngine
                         string[] p = line.Split(' ');
                         if (p.Length != 3) continue;
                         string key = Uri.UnescapeDataString(p[1]), v = Uri.UnescapeDataString(p[2]);
-                        values[key] = p[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture)
-                            : p[0] == "f" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
+                        values[key] = p[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture) : (object)v;
                     }
                 return values;
             }
@@ -50,7 +49,7 @@ namespace UnityEngine
         public static void Save()
         {
             File.WriteAllLines(FilePath, Values.Select(kv =>
-                (kv.Value is int ? "i" : kv.Value is float ? "f" : "s") + " " + Uri.EscapeDataString(kv.Key) + " "
+                (kv.Value is int ? "i" : "s") + " " + Uri.EscapeDataString(kv.Key) + " "
                 + Uri.EscapeDataString(Convert.ToString(kv.Value, CultureInfo.InvariantCulture))));
         }
 

@@ -3,10 +3,8 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        Material mat;
-
         public bool enabled { get; set; } = true;
-        public Material material { get { return mat ?? (mat = new Material(Shader.Find("Diffuse"))); } set { mat = value; } }
+        public Material material { get; set; }
     }
 
     public sealed class LineRenderer : Renderer
