@@ -6,8 +6,8 @@ using UnityEngine;
 using Xunit;
 
 // Jobs 29-31, 33 and 34: the designer, editor shortcuts, badge popups, error reports, Kongregate and GameCircle.
-// Settings (the splash shown, design mode, dirty) and badgePopupScript.isShowing are statics: reset
-// around each test so that each boot is a first launch.
+// Settings (the splash shown, design mode, dirty) and the Kongregate proxy's flag are statics: set up
+// anew around each test (GameSession resets the rest) so that each boot is a first launch.
 public class DesignerJobTests : GameSession
 {
     const string Hud = "tk2dCamera/LowerCenterAnchor/";
@@ -28,8 +28,6 @@ public class DesignerJobTests : GameSession
     {
         typeof(Settings).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         typeof(kongregateProxy).GetField("singletonCreated", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        Settings.PanelToJumpTo = null;
-        badgePopupScript.isShowing = false;
         Environment.SetEnvironmentVariable("UNITY_ABSOLUTE_URL", null);
         Environment.SetEnvironmentVariable("UNITY_DEVICE_MODEL", null);
     }
@@ -195,9 +193,8 @@ public class DesignerJobTests : GameSession
         {
             Boot();
             Engine.Broadcast("OnKongregateAPILoaded", "user info");
-            Do("press " + Center + "PlainMenu/PlayButton PlayHandler", "wait 2",
-               "press " + Center + "DifficultyChoicePanel/easyButton EasyHandler", "wait 14",
-               "drag 416 384 544 384", "wait 8");
+            SolveTutorial();
+            Wait(7);
         });
         Assert.Contains("Application.ExternalEval if(typeof(kongregateUnitySupport)", printed);
         Assert.Contains("Application.ExternalCall kongregate.stats.submit(Score, 300)", printed);
@@ -232,14 +229,6 @@ public class DesignerJobTests : GameSession
     void Click()
     {
         Do("mouse down 20 700", "mouse up 20 700", "wait 0.1");
-    }
-
-    void SolveTutorial()
-    {
-        Press(Center + "PlainMenu/PlayButton", "PlayHandler");
-        Wait(2);
-        Press(Center + "DifficultyChoicePanel/easyButton", "EasyHandler");
-        Do("wait 14", "drag 416 384 544 384", "wait 1");
     }
 
     static string Printed(Action steps)

@@ -67,6 +67,21 @@ public abstract class GameSession : IDisposable
         Wait(seconds);
     }
 
+    /// <summary>Main menu, Play, easy: before the tutorial this opens chapter 1's first level, after it the chapter map.</summary>
+    protected void PlayEasy()
+    {
+        Press("tk2dCamera/CenterAnchor/PlainMenu/PlayButton", "PlayHandler");
+        Wait(2);
+        Press("tk2dCamera/CenterAnchor/DifficultyChoicePanel/easyButton", "EasyHandler");
+    }
+
+    /// <summary>Solves the tutorial as the example session does: one drag of the rock onto its goal.</summary>
+    protected void SolveTutorial()
+    {
+        PlayEasy();
+        Do("wait 14", "drag 416 384 544 384", "wait 1");
+    }
+
     /// <summary>One of the host's commands, e.g. "press tk2dCamera/CenterAnchor/PlainMenu/PlayButton PlayHandler".</summary>
     protected void Do(params string[] commands)
     {

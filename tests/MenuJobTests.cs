@@ -70,18 +70,15 @@ public class MenuJobTests : GameSession
     // Main menu -> difficulty -> easy.
     void ChooseEasy()
     {
-        Press(Menu + "PlayButton", "PlayHandler");
-        Wait(2);
-        Press(Difficulty + "easyButton", "EasyHandler");
+        PlayEasy();
         Wait(1.5f);
     }
 
     // The known session: the tutorial (chapter 1's first level) solved in one flick.
     void PlayTutorial()
     {
-        ChooseEasy();
-        Wait(12.5f);
-        Do("drag 416 384 544 384", "wait 8");
+        SolveTutorial();
+        Wait(7);
         Assert.True(Find("GameOverUI/buttons/MenuButton").activeInHierarchy);
     }
 

@@ -405,9 +405,7 @@ public class PlayJobTests : GameSession
     {
         Boot();
         afterBoot?.Invoke();
-        Press(Center + "PlainMenu/PlayButton", "PlayHandler");
-        Wait(2);
-        Press(Center + "DifficultyChoicePanel/easyButton", "EasyHandler");
+        PlayEasy();
     }
 
     // Plays the tutorial level and waits for the game-over screen.

@@ -4,8 +4,8 @@ using UnityEngine;
 using Xunit;
 
 // Issue 5: the three mended slips, each seen where the player meets it.
-// Settings (the splash shown, design mode), Loc's table and badgePopupScript.isShowing are statics:
-// reset around each test so that each boot is a first launch.
+// Settings and Loc's table are statics: set up anew around each test (GameSession resets the rest)
+// so that each boot is a first launch.
 public class SlipTests : GameSession
 {
     const string Center = "tk2dCamera/CenterAnchor/";
@@ -30,7 +30,7 @@ public class SlipTests : GameSession
         {
             Boot();
             PlayEasy();
-            Wait(8);
+            Wait(10);
             // loc_db: "$tutorial.goal|goal!" with "-fr: but !".
             Assert.Equal("but !", Text("View/ArrowLabel(Clone)/text"));
         }
@@ -45,8 +45,7 @@ public class SlipTests : GameSession
     {
         PlayerSafePrefs.SetInt(Settings.HistoricalMoveCountKey, 999);
         Boot();
-        PlayEasy();
-        Do("wait 14", "drag 416 384 544 384", "wait 1");
+        SolveTutorial();
         Assert.True(badgePopupScript.isShowing);
         Do("key Escape", "wait 1");
         Assert.Equal("play", Application.loadedLevelName);
@@ -62,6 +61,7 @@ public class SlipTests : GameSession
         Settings.HasTutorialBeenViewed = true;
         Boot();
         PlayEasy();
+        Wait(2);
         Press(Center + "ChapterMap/map/map_box(Clone)#1");
         Press(Center + "ChapterMap/infoPanel/unlocked/playButton", "PlayChapterHandler");
         Wait(4);
@@ -71,25 +71,16 @@ public class SlipTests : GameSession
         Do("wait 1", "key Escape", "wait 1.5");
 
         PlayEasy();
+        Wait(2);
         Press(Center + "ChapterMap/map/map_box(Clone)#1");
         Wait(0.5f);
         // level progress, stars, hints used/left (of 3 free), play time
         Assert.Equal("0/3\n0/9\n1/2\n00:00", Text(Center + "ChapterMap/infoPanel/unlocked/statsRight"));
     }
 
-    void PlayEasy()
-    {
-        Press(Center + "PlainMenu/PlayButton", "PlayHandler");
-        Wait(1);
-        Press(Center + "DifficultyChoicePanel/easyButton", "EasyHandler");
-        Wait(2);
-    }
-
     static void ResetStatics()
     {
         typeof(Settings).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        Settings.PanelToJumpTo = null;
-        badgePopupScript.isShowing = false;
         typeof(Loc).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Loc.translations.Clear();
     }
