@@ -123,12 +123,12 @@ public class GridManager
 
     public Vector2 GetCenterOffset()
     {
-        Pair min, max;
-        if (!GetBounds(out min, out max))
+        Pair min = Pair.Zero, max = new Pair(Settings.BoundaryWidth - 1, Settings.BoundaryHeight - 1);
+        if (!Settings.IsDesignMode && !GetBounds(out min, out max))
         {
             return Vector2.zero;
         }
-        return new Vector2((min.x + max.x) * 0.5f, (min.y + max.y) * 0.5f);
+        return new Vector2(min.x + max.x, min.y + max.y) * (0.5f * ScreenHelper.GlobalScaleFactor);
     }
 
     bool GetBounds(out Pair min, out Pair max)

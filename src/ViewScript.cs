@@ -165,7 +165,7 @@ public class ViewScript : MonoBehaviourEx
         Vector2 distToCenter = gm.GetCenterOffset();
 
         // The board is shifted so that its centre falls on DrawingOffset; distToCenter is counted
-        // in cells and is turned into screen units with CellSize.
+        // in cells scaled by GlobalScaleFactor and is turned into screen units with CellSize.
         ScreenHelper.LevelOffset = new Vector3(ScreenHelper.DrawingOffset.x - distToCenter.x * ScreenHelper.CellSize.x,
                                                ScreenHelper.DrawingOffset.y - distToCenter.y * ScreenHelper.CellSize.y,
                                                0);
@@ -1270,6 +1270,10 @@ public class ViewScript : MonoBehaviourEx
     {
         // A rotation in the designer runs right away without animating through the move queue; a
         // failed rotation only wriggles.
+        if (!(ent is SnakeEntity))
+        {
+            return;
+        }
         GameObject go = transform.FindChild(ent.Name).gameObject;
 
         MoveResult mr = gm.TryRotate(false, ent.Name, ent.AbsoluteAnchorPosition);

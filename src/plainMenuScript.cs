@@ -177,8 +177,6 @@ public class plainMenuScript : MonoBehaviourEx {
 		coinsButton.transform.localPosition = endPos;
 		coinsButton.MoveToLocal(coinsButtonPos, 0.3f, 0.9f, EaseType.easeOutBack, (o)=>{
 		});
-		// Hidden on every show, whatever the web player check in Start set.
-		createButton.gameObject.SetActive(false);
 
 		ExecuteAfter(0.4f, ()=>{
 			audioMgr.inst.PlayAudio("wooshClip");

@@ -36,6 +36,8 @@ public class DesignerJobTests : GameSession
     public void DesignerAddsPiecesRotatesAndDeletesThemAndPlayTests()
     {
         OpenDesigner();
+        // The whole 13 x 15 board is on the screen, centred.
+        Assert.Equal(new Vector3(Screen.width, Screen.height, 0), Pixel(0, 0) + Pixel(12, 14));
         AddItem(1);
         AddItem(1, "isDudCheckBox", "horizCheckBox");
         AddItem(8);
@@ -55,6 +57,12 @@ public class DesignerJobTests : GameSession
         Wait(0.2f);
         Assert.False(gm.entities.ContainsKey("dud_1"));
         Assert.Null(Find("View/dud_1"));
+        // A bounce has nothing to turn: Rotate leaves it and closes the menu.
+        Entity bounce = gm.entities.Values.Single(e => e.CellType == CellType.bounce);
+        Tap(bounce.AbsoluteAnchorPosition.x, bounce.AbsoluteAnchorPosition.y);
+        Press(Center + "ContextMenu/RotateButton", "RotateItem");
+        Wait(0.5f);
+        Assert.False(Find(Center + "ContextMenu").GetComponent<ContextMenuScript>().isShowing);
 
         // Play-test: the rock flicked up slides to the top, and is back in place after.
         Press(Hud + "HudPlayPauseButton", "PlayPauseButtonHandler");
@@ -114,11 +122,11 @@ public class DesignerJobTests : GameSession
         Assert.Single(ItemNames(file), "snake");
 
         AddItem(1);
-        Ctrl("S");
+        Do("key LeftControl+S", "wait 0.1");
         Assert.Equal(2, ItemNames(file).Count(n => n == "snake"));
 
         AddItem(9);
-        Ctrl("L");
+        Do("key LeftControl+L", "wait 0.1");
         Wait(1);
         Assert.DoesNotContain(GridManager.Instance.entities.Values, e => e.CellType == CellType.bounce);
         AddItem(9);
@@ -257,14 +265,6 @@ public class DesignerJobTests : GameSession
         return System.Xml.Linq.XDocument.Load(file).Root.Elements("item").Select(e => (string)e.Attribute("name")).ToArray();
     }
 
-    void Ctrl(string key)
-    {
-        Input.SetKey(KeyCode.LeftControl, true);
-        Do("key " + key);
-        Input.SetKey(KeyCode.LeftControl, false);
-        Wait(0.1f);
-    }
-
     void Menu(string button, string message)
     {
         Press(Hud + "HudMenuButton", "MenuButtonHandler");
@@ -274,8 +274,7 @@ public class DesignerJobTests : GameSession
     void OpenDesigner()
     {
         Boot();
-        // The main menu hides its Create button on every show; this is the message it would send.
-        Find(Center + "PlainMenu").SendMessage("CreateHandler");
+        Press(Center + "PlainMenu/CreateButton", "CreateHandler");
         Wait(0.5f);
         Press(Center + "CreateMenu/MakeNewButton", "MakeNewHandler");
         Wait(2);

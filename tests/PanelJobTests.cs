@@ -93,7 +93,8 @@ public class PanelJobTests : PanelSession
         Assert.Equal("play", Application.loadedLevelName);
         Assert.True(Settings.IsDesignMode);
         Assert.NotNull(Find("View/snake_1"));
-        Do("drag 448 384 448 480", "wait 0.5"); // the rock one cell up, above its goal
+        Vector3 rock = Find("View/snake_1").transform.position;
+        Do($"drag {rock.x} {rock.y} {rock.x} {rock.y + 60}", "wait 0.5"); // the rock one cell up, above its goal
 
         string menu = "tk2dCamera/LowerCenterAnchor/HudMenuButton";
         Do("press " + menu + " MenuButtonHandler", "press DesignerMenu/SaveButton Save", "wait 0.5", "type My Rock!", "wait 0.1",
@@ -146,10 +147,9 @@ public class PanelJobTests : PanelSession
         Do("wait 2.1", "mouse down 5 5", "mouse up 5 5", "wait 0.5");
     }
 
-    // The main menu hides its create button on every show; this is the handler that button calls.
     void ShowCreateMenu()
     {
-        Find(Center + "PlainMenu").SendMessage("CreateHandler");
+        Press(Center + "PlainMenu/CreateButton", "CreateHandler");
         Wait(0.5f);
     }
 }
