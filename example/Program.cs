@@ -68,10 +68,16 @@ public static class Program
                 Drag(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4]));
                 break;
             case "key":
-                KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
-                Input.SetKey(key, true);
+                KeyCode[] keys = words[1].Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray();
+                foreach (KeyCode key in keys)
+                {
+                    Input.SetKey(key, true);
+                }
                 Frames(1);
-                Input.SetKey(key, false);
+                foreach (KeyCode key in keys)
+                {
+                    Input.SetKey(key, false);
+                }
                 Frames(1);
                 break;
             case "type":
@@ -114,6 +120,7 @@ public static class Program
             Frames(1);
         }
         Input.SetMousePosition(new Vector3(x2, y2, 0));
+        Frames(1);
         Input.SetMouseButton(0, false);
         Frames(1);
     }
@@ -131,7 +138,12 @@ public static class Program
             shown.Add("\"" + text.text.Replace("\n", "\\n") + "\"");
         }
         tk2dBaseSprite sprite = go.GetComponents<tk2dBaseSprite>().FirstOrDefault(b => b.CurrentSpriteName != null);
-        if (sprite != null)
+        tk2dAnimatedSprite animated = go.GetComponents<tk2dAnimatedSprite>().FirstOrDefault(a => a.ClipName != null);
+        if (animated != null)
+        {
+            shown.Add("<" + animated.ClipName + ">");
+        }
+        else if (sprite != null)
         {
             shown.Add("[" + sprite.CurrentSpriteName + "]");
         }

@@ -55,6 +55,17 @@ public static class Scenes
         {
             Part("LevelBox", "stars/star" + i).AddComponent<tk2dSprite>();
         }
+        // Prefab sprites whose art the code never names get a placeholder named after their part.
+        foreach (string prefab in new[] { "rotator", "enclosedBlock", "cloud", "chapterDottedLine", "rockpile", "direction", "map_box",
+            "LevelBox", "Page1", "Page2", "Page3", "Page4" })
+        {
+            Make(Part(prefab, ""), "", typeof(tk2dSprite));
+        }
+        Make(Part("map_box", "box"), "", typeof(tk2dSprite));
+        Make(Part("map_box", "box/lock"), "", typeof(tk2dAnimatedSprite));
+        Make(Part("LevelBox", "lock"), "", typeof(tk2dSprite));
+        Make(Part("graybox", ""), "", typeof(tk2dSlicedSprite));
+        Label(Part("vcBuyPopup", ""), "feedback", 0, -100);
 
         audioMgr audio = Part("AudioManager", "").GetComponent<audioMgr>();
         audio.hitAudioClip = Clip("hitAudioClip");
@@ -209,7 +220,7 @@ public static class Scenes
         Text(news, "loadingText", 0, 0);
 
         GameObject feedback = Panel(center, "FeedbackMenu", typeof(feedbackMenuScript));
-        Text(feedback, "thankyouText", 0, 0);
+        Label(feedback, "thankyouText", 0, 0);
         Button(feedback, "SendButton", 0, -250);
 
         GameObject thanks = Panel(center, "ThanksPanel", typeof(thanksPanelScript));
@@ -217,7 +228,7 @@ public static class Scenes
 
         GameObject review = Panel(center, "ReviewPanel", typeof(reviewPanelScript));
         Text(review, "description", 0, 100);
-        Text(review, "thankyou", 0, 100);
+        Label(review, "thankyou", 0, 100);
         Text(review, "resultMessage", 0, 0);
         Sprite(review, "stars", 0, 200);
         Text(Button(review, "okButton", -150, -200), "text", 0, 0);
@@ -225,7 +236,7 @@ public static class Scenes
         Button(review, "doneButton", 0, -200);
 
         GameObject done = Panel(center, "ChapterDonePanel", typeof(chapterDoneScript));
-        Text(done, "congratsText", 0, 100);
+        Label(done, "congratsText", 0, 100);
 
         GameObject create = Panel(center, "CreateMenu", typeof(createMenuScript));
         Button(create, "PlayLocalButton", 0, 100);
@@ -346,7 +357,7 @@ public static class Scenes
         }
 
         GameObject fileSave = Dialog(center, "FileSaveDialog", typeof(FileSaveScript), 400, 300);
-        Text(fileSave, "ErrorMessageText", 0, 60).renderer.enabled = false;
+        Label(fileSave, "ErrorMessageText", 0, 60).renderer.enabled = false;
         Button(fileSave, "SaveButton", 0, -80);
 
         GameObject submit = Dialog(center, "SubmitDialog", typeof(SubmitScript), 400, 300);
@@ -442,12 +453,25 @@ public static class Scenes
         return text;
     }
 
+    // A label whose text the scene holds and the code only shows or hides: a placeholder text.
+    static GameObject Label(GameObject parent, string path, float x, float y)
+    {
+        GameObject label = Text(parent, path, x, y);
+        label.GetComponent<tk2dTextMesh>().text = label.name;
+        return label;
+    }
+
+    // A sprite gets a placeholder named after its part, until the code names its own.
     static GameObject Make(GameObject parent, string path, params Type[] scripts)
     {
         GameObject go = parent == null ? new GameObject(path) : parent.transform.Find(path).gameObject;
         foreach (Type script in scripts)
         {
-            go.AddComponent(script);
+            tk2dBaseSprite sprite = go.AddComponent(script) as tk2dBaseSprite;
+            if (sprite != null)
+            {
+                sprite.spriteId = sprite.GetSpriteIdByName(go.name);
+            }
         }
         return go;
     }

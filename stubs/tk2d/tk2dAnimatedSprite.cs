@@ -4,9 +4,9 @@ public class tk2dAnimatedSprite : tk2dSprite
 	// Shared by every animated sprite, since the stand-in has no clip library.
 	static readonly NameIds clipIds = new NameIds();
 
-	int clipId;
+	int clipId = -1;
 
-	// Host-facing: the name of the clip last set to play.
+	// Host-facing: the name of the clip last set to play; null before any is set.
 	public string ClipName
 	{
 		get { return clipIds.Name(clipId); }
