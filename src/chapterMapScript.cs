@@ -528,15 +528,6 @@ public class chapterMapScript : MonoBehaviourEx
 	{
 		int stars = 0;
 		string levelIdsString = PlayerSafePrefs.GetString("level_ids_" + chapInfo.Id);
-		// Without a stored id list, this falls back to whatever level list is currently loaded. It
-		// stores that list under the current chapter's id, which can differ from chapInfo.
-		if (string.IsNullOrEmpty(levelIdsString))
-		{
-			// we do not have any levels recorded for this chapter
-			levelIdsString = string.Join("|", listManager.Levels.ConvertAll(li =>
-				li.Id.ToString()).ToArray());
-			PlayerSafePrefs.SetString("level_ids_" + listManager.CurrentChapter.Id, levelIdsString);
-		}
 
 		var ids = levelIdsString.Split('|');
 

@@ -90,6 +90,7 @@ public class difficultyChoicePanelScript : MonoBehaviourEx {
 	/// </summary>
 	void JumpStraightToTutorial(string s) {
 		listManager.LoadLevelsForCurrentChapter(s);
+		PlayerSafePrefs.SetString("level_ids_" + listManager.CurrentChapter.Id, string.Join("|", listManager.Levels.ConvertAll(li => li.Id.ToString()).ToArray()));
 		listManager.Levels[0].StarsPR = 0;
 		listManager.LevelIndex = 0;			
 		

@@ -209,12 +209,10 @@ public class MenuJobTests : GameSession
     {
         Boot();
         PlayTutorial();
-        Press("GameOverUI/buttons/MapButton", "GotoChapterMap");
+        Press("GameOverUI/buttons/MenuButton", "GotoMainMenu");
         Wait(1.5f);
-        Assert.Equal("ChapterMap", Panel);
-        Press("tk2dCamera/UpperLeftAnchor/HomeButton", "HomeHandler");
-        Wait(0.5f);
 
+        // The map is never opened before the difficulty panel counts chapter 1.
         Press(Menu + "PlayButton", "PlayHandler");
         Wait(2);
         Assert.NotEqual("start with easy!", Text(Difficulty + "message"));
@@ -264,6 +262,13 @@ public class MenuJobTests : GameSession
         Assert.NotNull(Find(Info + "unlocked/playButton"));
         Assert.Equal("1000", Text("tk2dCamera/LowerLeftAnchor/earnings/earningsText"));
         Assert.True(PlayerPrefs.HasKey("chapterUnlocked_2"));
+        Assert.StartsWith("0/2\n0/6\n", Text(Info + "unlocked/statsRight"));
+
+        // Chapter 2's count, with no saved list of its own, leaves chapter 1's list as it was.
+        Do("key Escape", "wait 0.5");
+        Press(Difficulty + "easyButton", "EasyHandler");
+        Wait(1.5f);
+        Assert.Equal(new[] { "89%", "0%" }, MapNodes().Take(2).Select(node => node.FindChild("box/text").GetComponent<tk2dTextMesh>().text));
         AssertNoErrors();
     }
 
