@@ -151,8 +151,8 @@ public class GridManager
     }
 
     /// <summary>
-    /// Resolves a whole flick into MoveResultChunkList: the piece slides until a block, snake or
-    /// dud (moved) or the board's edge (moved_no_collision) stops it; a bounce sends it back once;
+    /// Resolves a whole flick into MoveResultChunkList: the piece slides until a block, snake, dud
+    /// or the board's edge stops it (moved); a bounce sends it back once;
     /// on reaching a rotator it takes a clockwise quarter turn there, if there is room, and stops.
     /// </summary>
     public void LoopBasedTryMove(string entityName, Dir dir)
@@ -194,7 +194,7 @@ public class GridManager
             }
             else
             {
-                AddChunk(collision == MoveResult.bounce_back ? MoveResult.moved : collision, pos, false);
+                AddChunk(MoveResult.moved, pos, false);
                 break;
             }
         }
@@ -346,19 +346,9 @@ public class GridManager
 
     public Entity FindEntityByAnchorPosition(Pair loc)
     {
-        Entity goal = null;
-        foreach (Entity entity in entities.Values)
-        {
-            if (entity.AbsoluteAnchorPosition == loc)
-            {
-                if (entity.CellType != CellType.goal)
-                {
-                    return entity;
-                }
-                goal = goal ?? entity;
-            }
-        }
-        return goal;
+        // A rock or dud first, then any other piece, a goal last.
+        return entities.Values.Where(e => e.AbsoluteAnchorPosition == loc)
+            .OrderBy(e => e.CellType == CellType.goal ? 2 : e is SnakeEntity ? 0 : 1).FirstOrDefault();
     }
 
     /// <summary>

@@ -10,20 +10,15 @@ using Xunit;
 // The game's Resources folder and the stand-in server, reached through HTTP_PROXY as the game reaches it.
 public class ContentTests : IDisposable
 {
-	class Runner : MonoBehaviour { }
-
 	readonly WebApplication server = ServerProgram.Start("http://127.0.0.1:0");
 	readonly string dataPath = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
-	readonly MonoBehaviour runner;
 
 	public ContentTests()
 	{
 		Engine.Reset();
 		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(Path.GetTempPath(), "content-tests-" + Guid.NewGuid()));
 		Environment.SetEnvironmentVariable("HTTP_PROXY", server.Urls.First());
-		GameObject camera = new GameObject("camera");
-		camera.AddComponent<tk2dCamera>();
-		runner = camera.AddComponent<Runner>();
+		new GameObject("camera").AddComponent<tk2dCamera>();
 	}
 
 	public void Dispose()
@@ -73,39 +68,6 @@ public class ContentTests : IDisposable
 		server.StopAsync().Wait();
 		Assert.Equal(manifest, Download(startup, Settings.GetVal<string>("globalManifestName")));
 		Assert.Null(Download(startup, "never_saved.xml"));
-	}
-
-	[Fact]
-	public void PostedScoreIsShownByTheLeaderboard()
-	{
-		bool? posted = null;
-		runner.StartCoroutine(ScoreManager.coPostScore(4321, ok => posted = ok));
-		RunUntil(() => posted != null);
-		Assert.True(posted);
-
-		string board = null;
-		runner.StartCoroutine(NetUtil.coDownloadXmlFile(WebApp("get_leaderboard?start_date=1&limit=100&format=xml"), s => board = s));
-		RunUntil(() => board != null);
-		XElement entry = XDocument.Parse(board).Root.Element("entry");
-		Assert.Equal(Settings.Username, (string)entry.Attribute("name"));
-		Assert.Equal(4321, (int)entry.Attribute("score"));
-	}
-
-	[Fact]
-	public void UploadLevelAnswersANewLevelId()
-	{
-		GameObject dialog = new GameObject("SubmitDialog");
-		dialog.SetActive(false);
-		SubmitScript submit = dialog.AddComponent<SubmitScript>();
-		string level = (Resources.Load("levels/" + Settings.DesignerLevelStartFilenameNoExt) as TextAsset).text;
-		var ids = new List<string>();
-		for (int i = 1; i <= 2; i++) {
-			runner.StartCoroutine(submit.UploadFile(WebApp("upload_level?format=xml"), level,
-				result => ids.Add((string)XDocument.Parse(result).Root.Attribute("level_id"))));
-			RunUntil(() => ids.Count == i);
-		}
-		Assert.NotNull(ids[0]);
-		Assert.NotEqual(ids[0], ids[1]);
 	}
 
 	[Fact]

@@ -161,6 +161,20 @@ public class PlayJobTests : GameSession
     }
 
     [Fact]
+    public void ARockTurnedOnARotatorListedBeforeItIsFlickedOnAndWinsAtTheBoardsEdge()
+    {
+        PlayTutorial(() => File.WriteAllText(Directory.GetFiles(Application.persistentDataPath, "2_*.xml", SearchOption.AllDirectories).Single(),
+            "<level><item name=\"rotator\" pos=\"4|2\" /><item name=\"snake\" pos=\"0|2\" t=\"2\" r=\"0\" id=\"1\" c=\"\" />"
+            + "<item name=\"goal\" pos=\"4|1\" t=\"2\" r=\"3\" id=\"1\" c=\"\" /></level>"));
+        NextLevel();
+        Flick("snake_1", 1, 0);
+        Flick("snake_1", 0, -1);
+        Wait(3);
+        Assert.Equal(3, PlayerSafePrefs.GetInt("stars_2"));
+        AssertNoErrors();
+    }
+
+    [Fact]
     public void AfterALevelNextTryAgainAndEscapeLeadOn()
     {
         PlayTutorial();
@@ -292,14 +306,15 @@ public class PlayJobTests : GameSession
         PlayTutorial();
         Assert.Equal("1:1", Settings.MoveCountToUpload);
         NextLevel();
-        // Only flicks that hit something count: east into the block, west to the edge does not.
-        for (int i = 1; i < 100; i++)
+        // Every flick that stops counts: east into the block and west to the board's edge.
+        for (int i = 1; i < 50; i++)
         {
             Flick("snake_1", 1, 0);
             Flick("snake_1", -1, 0);
         }
-        Assert.Null(Find(Center + "badgePopUp(Clone)"));
         Flick("snake_1", 1, 0);
+        Assert.Null(Find(Center + "badgePopUp(Clone)"));
+        Flick("snake_1", -1, 0);
         Wait(0.5f);
         Assert.Equal("endurance", Text(Center + "badgePopUp(Clone)/badgeName"));
         Wait(2);

@@ -97,10 +97,10 @@ public class PuzzleTests : IDisposable
         Pair start = Get("snake_1").AbsoluteAnchorPosition;
 
         Assert.Equal("moved@4|0", Flick("snake_1", Dir.e));
-        Assert.Equal("moved_no_collision@4|14", Flick("snake_1", Dir.n));
+        Assert.Equal("moved@4|14", Flick("snake_1", Dir.n));
         Assert.Equal("not_moved@4|14", Flick("snake_1", Dir.n));
         Assert.Equal("moved@1|3", Flick("snake_2", Dir.w));
-        Assert.Equal("moved_no_collision@0|14", Flick("dud_1", Dir.n));
+        Assert.Equal("moved@0|14", Flick("dud_1", Dir.n));
         Assert.Equal("moved@3|14", Flick("dud_1", Dir.e));
 
         Assert.Equal(5, gm.MoveCount);
@@ -119,11 +119,11 @@ public class PuzzleTests : IDisposable
              + Piece("dud", 3, 5, 1, 1, 0, "v") + Piece("dud", 5, 7, 2, 1, 0, "h"));
 
         Assert.Equal("bounce_back@5|0, moved@1|0", Flick("snake_1", Dir.e));
-        Assert.Equal("bounce_back@5|2, moved_no_collision@0|2", Flick("snake_2", Dir.e));
+        Assert.Equal("bounce_back@5|2, moved@0|2", Flick("snake_2", Dir.e));
         Assert.Equal("not_moved@3|5", Flick("dud_1", Dir.e));
-        Assert.Equal("moved_no_collision@3|14", Flick("dud_1", Dir.n));
+        Assert.Equal("moved@3|14", Flick("dud_1", Dir.n));
         Assert.Equal("not_moved@5|7", Flick("dud_2", Dir.s));
-        Assert.Equal("moved_no_collision@0|7", Flick("dud_2", Dir.w));
+        Assert.Equal("moved@0|7", Flick("dud_2", Dir.w));
         Assert.Equal(4, gm.MoveCount);
     }
 
@@ -143,7 +143,7 @@ public class PuzzleTests : IDisposable
         Assert.Equal(0, ((SnakeEntity)Get("snake_2")).Rotation);
         Assert.Equal("3|8 4|8", CellsOf(Get("snake_2")));
 
-        Assert.Equal("moved_no_collision@0|5", Flick("snake_1", Dir.w));
+        Assert.Equal("moved@0|5", Flick("snake_1", Dir.w));
         Assert.Equal("3|5", CellsOf(rotator));
         Assert.Equal(3, gm.MoveCount);
     }
@@ -155,7 +155,7 @@ public class PuzzleTests : IDisposable
         var snake = (SnakeEntity)Get("snake_1");
         Entity rotator = gm.Rotators[0];
         Flick("snake_1", Dir.e);
-        Assert.Equal("moved_no_collision@3|1", Flick("snake_1", Dir.s));
+        Assert.Equal("moved@3|1", Flick("snake_1", Dir.s));
 
         Assert.Same(snake, gm.RestoreFromUndoStack());
         Assert.Equal("moved_no_collision@3|5", Chunks());
