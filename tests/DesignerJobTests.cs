@@ -200,7 +200,6 @@ public class DesignerJobTests : GameSession
         string printed = Printed(() =>
         {
             Boot();
-            Engine.Broadcast("OnKongregateAPILoaded", "user info");
             SolveTutorial();
             Wait(7);
         });

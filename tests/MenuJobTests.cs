@@ -381,9 +381,12 @@ public class MenuJobTests : GameSession
         Wait(0.5f);
         Assert.Equal("v1.03", Text(SettingsPanel + "versionText"));
         Assert.Null(Find(SettingsPanel + "debugItems"));
+        Assert.True(audioMgr.inst.audio.isPlaying);
         Press(SettingsPanel + "ToggleSoundButton/Button", "ToggleSoundHandler");
         Press(SettingsPanel + "ToggleMusicButton/Button", "ToggleMusicHandler");
         Assert.Equal("sound fx: off", Text(SettingsPanel + "ToggleSoundButton/Button/text"));
+        Wait(1.5f); // the music fades out, then stops
+        Assert.False(audioMgr.inst.audio.isPlaying);
 
         Engine.Reset();
         Scenes.RegisterPrefabs();
@@ -393,8 +396,10 @@ public class MenuJobTests : GameSession
         Wait(0.5f);
         Assert.Equal("sound fx: off", Text(SettingsPanel + "ToggleSoundButton/Button/text"));
         Assert.Equal("music: off", Text(SettingsPanel + "ToggleMusicButton/Button/text"));
+        Assert.False(audioMgr.inst.audio.isPlaying);
         Press(SettingsPanel + "ToggleMusicButton/Button", "ToggleMusicHandler");
         Assert.Equal("music: on", Text(SettingsPanel + "ToggleMusicButton/Button/text"));
+        Assert.True(audioMgr.inst.audio.isPlaying);
         Assert.False(Settings.SoundsEnabled);
         AssertNoErrors();
     }

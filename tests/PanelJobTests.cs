@@ -8,16 +8,27 @@ using Xunit;
 public class PanelJobTests : PanelSession
 {
     [Fact]
-    public void NewsShowsTheServersEntries()
+    public void NewsShowsTheServersEntriesAndScrollsWithinThem()
     {
         Boot();
         Press(Center + "PlainMenu/NewsButton", "NewsHandler");
         Wait(1);
-        string news = Text(Center + "NewsPanel/ScrollPanel/slidingPanel/entryNameGo");
+        string entries = Center + "NewsPanel/ScrollPanel/slidingPanel/entryNameGo";
+        string news = Text(entries);
         Assert.StartsWith("examplestudio (", news);
         Assert.Contains("Two new easy chapters are out.\n\n", news);
         Assert.EndsWith("Tell us what you think through feedback.\n\n", news);
         Assert.False(Find(Center + "NewsPanel/loadingText").renderer.enabled);
+
+        // Flicked up, then down: the text settles back within its limits (the text is shorter than
+        // the panel, so 50 around where it starts).
+        Transform text = Find(entries).transform;
+        float start = text.position.y;
+        foreach (string flick in new[] { "drag 512 300 512 600", "drag 512 600 512 300" })
+        {
+            Do(flick, "wait 2");
+            Assert.InRange(text.position.y, start - 50, start + 50);
+        }
         AssertNoErrors();
     }
 
@@ -217,9 +228,10 @@ public class PanelEditorJobTests : PanelSession
         OpenSettingsItem("ThanksButton", "ThanksHandler");
         string panel = Center + "ThanksPanel/panel";
         Assert.StartsWith("thanks to\nsam,", Text(panel + "/thanksText"));
-        float[] ys = Enumerable.Range(0, 40).Select(i => { Wait(0.1f); return Find(panel).transform.localPosition.y; }).ToArray();
+        float[] ys = Enumerable.Range(0, 150).Select(i => { Wait(0.1f); return Find(panel).transform.localPosition.y; }).ToArray();
         int top = Array.IndexOf(ys, ys.Max());
-        Assert.True(ys[top] > ys[0] && ys.Skip(top).Min() < ys[top] - 50, "up, then back down");
+        // The whole text goes by: up until its first line is past the top of the screen, then back below its start.
+        Assert.True(ys[top] > Screen.height / 2 && ys.Skip(top).Min() < 0, "up its whole length, then back down");
         AssertNoErrors();
     }
 

@@ -1,6 +1,8 @@
-// Stand-in for UnityEngine's Application (Unity 4 API): settings from the environment, LoadLevel through Engine.
+// Stand-in for UnityEngine's Application (Unity 4 API): settings from the environment, LoadLevel through Engine,
+// and of the web page only the Kongregate page's answer to an initAPI eval.
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
@@ -45,7 +47,15 @@ namespace UnityEngine
         }
 
         public static void OpenURL(string url) { Console.WriteLine("Application.OpenURL " + url); }
-        public static void ExternalEval(string script) { Console.WriteLine("Application.ExternalEval " + script); }
+
+        // The page answers initAPI('<object>', '<method>') by sending that method to that object on the next frame.
+        public static void ExternalEval(string script)
+        {
+            Console.WriteLine("Application.ExternalEval " + script);
+            Match init = Regex.Match(script, @"initAPI\('([^']*)',\s*'([^']*)'\)");
+            if (init.Success)
+                Engine.NextFrame(() => GameObject.Find(init.Groups[1].Value)?.SendMessage(init.Groups[2].Value));
+        }
 
         public static void ExternalCall(string functionName, params object[] args)
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's AudioClip and AudioSource (Unity 4 API): state only, no sound is played.
+// Stand-in for UnityEngine's AudioClip and AudioSource (Unity 4 API): state only (clip, loop, volume, whether it plays); no sound is played.
 namespace UnityEngine
 {
     public sealed class AudioClip : Object
@@ -10,11 +10,11 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public float volume { get; set; } = 1f;
-        public bool isPlaying { get { return false; } }
+        public bool isPlaying { get; private set; }
 
-        public void Play() { }
-        public void Play(ulong delay) { }
-        public void Stop() { }
+        public void Play() { isPlaying = true; }
+        public void Play(ulong delay) { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
         public void PlayOneShot(AudioClip clip) { }
     }
 }

@@ -1,4 +1,4 @@
-// Host-facing driver of the UnityEngine stand-in (not Unity API): frames, lifecycle, scene loads, prefabs and the log.
+// Host-facing driver of the UnityEngine stand-in (not Unity API): frames, lifecycle, scene loads, prefabs, next-frame work and the log.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,6 +24,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
         static readonly List<KeyValuePair<Object, double>> destroys = new List<KeyValuePair<Object, double>>();
+        static readonly List<Action> nextFrame = new List<Action>();
         static readonly Dictionary<string, Type[]> prefabScripts = new Dictionary<string, Type[]>();
         static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
         static readonly Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
@@ -56,6 +57,11 @@ namespace UnityEngine
                 Time.time = (float)now;
                 Time.realtimeSinceStartup = (float)now;
                 Time.frameCount++;
+
+                Action[] due = nextFrame.ToArray();
+                nextFrame.Clear();
+                foreach (Action action in due)
+                    action();
 
                 foreach (MonoBehaviour mb in behaviours.ToArray())
                     if (Runs(mb) && mb.awoken && !mb.started)
@@ -111,6 +117,7 @@ namespace UnityEngine
             coroutines.Clear();
             invokes.Clear();
             destroys.Clear();
+            nextFrame.Clear();
             prefabs.Clear();
             pendingLevel = null;
             loading = false;
@@ -432,6 +439,12 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (mb.started && Runs(mb)) Message(mb, message, null, false);
+        }
+
+        // Work queued now runs at the start of the next frame.
+        internal static void NextFrame(Action action)
+        {
+            nextFrame.Add(action);
         }
 
         // ---- Invoke ----

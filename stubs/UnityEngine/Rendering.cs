@@ -33,7 +33,7 @@ namespace UnityEngine
 
     public sealed class Mesh : Object
     {
-        public Bounds bounds { get; }
+        public Bounds bounds { get; internal set; }
     }
 
     public class Material : Object
