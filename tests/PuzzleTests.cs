@@ -16,6 +16,7 @@ public class PuzzleTests : IDisposable
     readonly int oldLevelIndex = listManager.LevelIndex;
     readonly int oldWidth = Settings.BoundaryWidth;
     readonly int oldHeight = Settings.BoundaryHeight;
+    readonly float oldScale = ScreenHelper.GlobalScaleFactor;
 
     public PuzzleTests()
     {
@@ -29,6 +30,7 @@ public class PuzzleTests : IDisposable
     {
         Settings.SetVal("BoundaryWidth", oldWidth);
         Settings.SetVal("BoundaryHeight", oldHeight);
+        ScreenHelper.GlobalScaleFactor = oldScale;
         Load("");
         listManager.Levels.Clear();
         listManager.Levels.AddRange(oldLevels);
@@ -216,7 +218,10 @@ public class PuzzleTests : IDisposable
 
         Assert.Equal(new[] { new Pair(2, 2) }, gm.EnclosedCells);
         Assert.True(gm.GetLevelSize() == new Pair(5, 3));
-        Assert.Equal(new Vector2(3, 2), gm.GetCenterOffset());
+        // The centre of the pieces, in cells as the view is scaled.
+        Settings.IsDesignMode = false;
+        ScreenHelper.GlobalScaleFactor = 0.5f;
+        Assert.Equal(new Vector2(1.5f, 1), gm.GetCenterOffset());
     }
 
     [Fact]
