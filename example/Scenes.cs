@@ -160,8 +160,8 @@ public static class Scenes
         GameObject difficulty = Panel(center, "DifficultyChoicePanel", typeof(difficultyChoicePanelScript));
         Text(difficulty, "message", 0, 250);
         DifficultyButton(difficulty, "easyButton", -300);
-        DifficultyButton(difficulty, "mediumButton", 0);
-        DifficultyButton(difficulty, "hardButton", 300);
+        Sprite(DifficultyButton(difficulty, "mediumButton", 0), "lock", 0, 0, -0.1f);
+        Sprite(DifficultyButton(difficulty, "hardButton", 300), "lock", 0, 0, -0.1f);
         At(Make(difficulty, "fox", typeof(tk2dAnimatedSprite), typeof(tk2dButton)), 0, -355, -0.5f);
 
         GameObject map = Panel(center, "ChapterMap", typeof(chapterMapScript));
@@ -414,12 +414,12 @@ public static class Scenes
         return dialog;
     }
 
-    static void DifficultyButton(GameObject panel, string name, float x)
+    static GameObject DifficultyButton(GameObject panel, string name, float x)
     {
         GameObject button = Button(panel, name, x, 0);
         Text(button, "text", 0, 60);
         Text(button, "stats", 0, -60);
-        Sprite(button, "lock", 0, 0, -0.1f);
+        return button;
     }
 
     static void List(GameObject parent, GameObject target, string setItemMessage, string selectedMessage)
