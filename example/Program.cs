@@ -151,6 +151,11 @@ public static class Program
         {
             shown.Add("(button)");
         }
+        AudioSource playing = go.GetComponents<AudioSource>().FirstOrDefault(a => a.isPlaying);
+        if (playing != null)
+        {
+            shown.Add("(plays " + playing.clip.name + ")");
+        }
         Vector3 p = go.transform.position;
         Vector3 pixel = tk2dCamera.inst ? tk2dCamera.inst.camera.WorldToScreenPoint(p) : p;
         bool onScreen = pixel.x >= 0 && pixel.x <= Screen.width && pixel.y >= 0 && pixel.y <= Screen.height
