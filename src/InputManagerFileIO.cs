@@ -36,24 +36,24 @@ public class InputManagerFileIO : MonoBehaviour
 
 	void Update()
 	{
-		if (Input.GetKeyDown(KeyCode.P))
+		if (!showFilenameControls && Input.GetKeyDown(KeyCode.P))
 		{
 			GetComponent<DebugIndicators>().ToggleIndocators();
 		}
 		
 		// A plain S or L also fires while LeftControl is held, so Ctrl+S both opens the save box
 		// and saves at once.
-		if (Input.GetKeyDown(KeyCode.S))
+		if (!showFilenameControls && Input.GetKeyDown(KeyCode.S))
 		{
 			GetComponent<InputManagerFileIO>().ShowFileSaveControls();
 		}
 		
-		if (Input.GetKeyDown(KeyCode.L))
+		if (!showFilenameControls && Input.GetKeyDown(KeyCode.L))
 		{
 			GetComponent<InputManagerFileIO>().ShowFileLoadControls();
 		}
 
-		if (Input.GetKeyDown(KeyCode.D))
+		if (!showFilenameControls && Input.GetKeyDown(KeyCode.D))
 		{
 			Settings.IsDesignMode = !Settings.IsDesignMode;
 			print("isDesignMode: " + Settings.IsDesignMode);

@@ -106,10 +106,8 @@ public class Snake : MonoBehaviourEx
 
 
 		TurnOffWinFace();
-
+		animationCallback = callback == null ? null : new System.Action(callback);
 		
-		// The shake calls MoveAnimationDone, which runs the last stored animationCallback; the
-		// callback passed to Wriggle is never stored.
 		gameObject.ShakeRotation(new Vector3(0, 0, 15), 0.3f, 0, "MoveAnimationDone");
 		
 	}

@@ -63,6 +63,7 @@ public class SubmitScript : DialogBase
 		node.SetAttribute("device_id", listManager.CurrentLevel.DeviceId);
 		node.SetAttribute("version", listManager.CurrentLevel.Version);
 		node.SetAttribute("original_name", listManager.CurrentLevel.Filename);
+		listManager.CurrentLevel.Filename = levelNameEditValue;
 
 		SaveContentAsCurrentLevel(xmlDoc.InnerXml);
 		string url = string.Format("{0}/upload_level?format=xml", Settings.GetVal<string>("WebAppLocation"));

@@ -114,11 +114,10 @@ public class ViewScript : MonoBehaviourEx
 
     public void LoadClearThenDrawLevel2(string levelContent)
     {
-        // Execution carries on after the error dialog, so LoadLevel below still receives the null
-        // or empty content.
         if (string.IsNullOrEmpty(levelContent))
         {
             Util.ShowFatalErrorDialog(string.Format("Fatal error: Invalid level information ({0})",listManager.CurrentLevel.Id), true);
+            return;
         }
 
 

@@ -42,6 +42,8 @@ public class audioMgr : MonoBehaviour
 	}
 	
 	public void EnsureMusicIsPlaying() {
+		iTween.Stop(gameObject);
+		audio.volume = Settings.GetVal<float>("MusicVolume");
 		if (!audio.isPlaying) {
 			audio.clip = bgmClip;
 			audio.loop = true;
@@ -93,10 +95,12 @@ public class audioMgr : MonoBehaviour
 			if (clip == null) {
 				Debug.LogError("Clip is null: " + clipName);
 			}
-			audio.clip = clip;
+			AudioSource source = gameObject.AddComponent<AudioSource>();
+			source.clip = clip;
 			// The delay is given in samples at 44100 Hz, e.g. 0.5 s gives 22050.
 			ulong n = (ulong)(delay * 44100f);
-			audio.Play(n);
+			source.Play(n);
+			Destroy(source, delay + clip.length);
 		}
 	}
 }

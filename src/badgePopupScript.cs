@@ -263,8 +263,8 @@ public class badgePopupScript : MonoBehaviourEx
 	private void DoubleTheBonus()
 	{
 		ScoreManager.AddToSavings(badgeDetail.BonusPoints);
-		Util.UpdateText(transform.FindChild("bonusNumber"), (2*badgeDetail.BonusPoints).ToString());
-		Util.UpdateText(transform.FindChild("totalNumber"), ScoreManager.Savings.ToString());
+		Util.UpdateText(transform.FindChild("bonusNumber"), string.Format("{0} W",2*badgeDetail.BonusPoints));
+		Util.UpdateText(transform.FindChild("totalNumber"), string.Format("{0} W",ScoreManager.Savings));
 		iTween.ScaleBy(transform.FindChild("bonusNumber").gameObject, iTween.Hash("amount", 1.3f*Vector3.one, "time", 0.3f, "easetype","linear","looptype","pingPongOnce"));
 		iTween.ScaleBy(transform.FindChild("totalNumber").gameObject, iTween.Hash("amount", 1.3f*Vector3.one, "time", 0.3f, "delay",0.3f, "easetype","linear","looptype","pingPongOnce"));
 		areButtonsEnabled = false;

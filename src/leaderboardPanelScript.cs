@@ -106,6 +106,7 @@ public class leaderboardPanelScript : MonoBehaviour {
 			
 		}
 		
+		StopAllCoroutines();
 		StartCoroutine( NetUtil.coDownloadXmlFile(url, SaveLBData) );
 		
 		// Shows a single loading row until SaveLBData replaces the list.

@@ -44,6 +44,7 @@ public class levelChoiceScript : MonoBehaviourEx {
         }
 
         // compute indexOfLastUnlockedLevel
+        indexOfLastUnlockedLevel = listManager.Levels.Count - 1;
         for (int i = 0; i < listManager.Levels.Count; ++i) {
             LevelInfo curLevel = listManager.Levels[i];
             if (curLevel.StarsPR == -1) {
@@ -53,9 +54,8 @@ public class levelChoiceScript : MonoBehaviourEx {
         }
 
         // Unlocks the level after the last starred one by moving it from -1 (locked) to 0
-        // (playable, no stars). When the first level is locked the index is -1 and the list lookup
-        // throws.
-        if (indexOfLastUnlockedLevel <= listManager.Levels.Count - 1 && listManager.Levels[indexOfLastUnlockedLevel].StarsPR > 0 && listManager.Levels[indexOfLastUnlockedLevel + 1].StarsPR == -1) {
+        // (playable, no stars).
+        if (indexOfLastUnlockedLevel >= 0 && indexOfLastUnlockedLevel < listManager.Levels.Count - 1 && listManager.Levels[indexOfLastUnlockedLevel].StarsPR > 0 && listManager.Levels[indexOfLastUnlockedLevel + 1].StarsPR == -1) {
             print("in that state");
             listManager.Levels[indexOfLastUnlockedLevel + 1].StarsPR = 0;
         }

@@ -129,8 +129,8 @@ public class plainMenuScript : MonoBehaviourEx {
 		});
 
 		// Rock and slide drift 70 units in opposite directions, looping back and forth.
-		iTween.MoveBy(gamename_rock, iTween.Hash("amount", new Vector3(70f, 0f, 0f), "time", 1.2f, "delay", 0f, "easytype", "easeInOutQuad", "looptype", "pingPong"));
-		iTween.MoveBy(gamename_slide, iTween.Hash("amount", new Vector3(-70f, 0f, 0f), "time", 1.2f, "delay", 0f, "easytype", "easeInOutQuad", "looptype", "pingPong"));
+		iTween.MoveBy(gamename_rock, iTween.Hash("amount", new Vector3(70f, 0f, 0f), "time", 1.2f, "delay", 0f, "easetype", "easeInOutQuad", "looptype", "pingPong"));
+		iTween.MoveBy(gamename_slide, iTween.Hash("amount", new Vector3(-70f, 0f, 0f), "time", 1.2f, "delay", 0f, "easetype", "easeInOutQuad", "looptype", "pingPong"));
 
 		endPos = gamename_slidePos;
 		endPos.x = -1f * tk2dCamera.inst.ScaledResolution.x - 200f;

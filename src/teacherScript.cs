@@ -60,8 +60,8 @@ public class teacherScript : MonoBehaviourEx {
 
     private IEnumerator coShowHint() {
         // Hints only replay from the starting layout. Once the player has moved, the solution
-        // steps would no longer apply, so nothing is set up.
-        if (view.MoveCount > 0) { yield break; }
+        // steps would no longer apply, so nothing is set up and taps are not polled.
+        if (view.MoveCount > 0) { enabled = false; yield break; }
 
         // show the game controls
         SendMessage("UpdateHudButtonState");

@@ -18,7 +18,7 @@ public class winnerShowScript : MonoBehaviourEx {
 		colors.Add(ColorUtil.GetSnakeColor("yellow"));
 #region disable for now
 		// Starts disabled so FixedUpdate does nothing until an effect is started; each effect
-		// disables it again when its time runs out.
+		// enables it and disables it again when its time runs out.
 		this.enabled = false;
 #endregion
 		view = GameObject.Find("View").GetComponent<ViewScript>();
@@ -186,6 +186,7 @@ public class winnerShowScript : MonoBehaviourEx {
 	void InitEffects(EffectName effectName) {
 		startTime = Time.time;
 		currentEffect = effectName;
+		this.enabled = true;
 		for(int i = 0; i < blockInfos.Count;i++) {
 			var blk = blockInfos[i];
 	

@@ -52,6 +52,10 @@ public class DesignerJobTests : GameSession
         Press(Center + "ContextMenu/RotateButton", "RotateItem");
         Wait(0.5f);
         Assert.Equal(90f, Find("View/snake_2").transform.localEulerAngles.z, 1);
+        int wriggled = 0;
+        Find("View/snake_2").GetComponent<Snake>().Wriggle(() => wriggled++);
+        Wait(0.5f);
+        Assert.Equal(1, wriggled);
         Tap(3, 0);
         Press(Center + "ContextMenu/DeleteButton", "DeleteItem");
         Wait(0.2f);
@@ -104,10 +108,20 @@ public class DesignerJobTests : GameSession
         Assert.Contains("level_id=\"1000\"", File.ReadAllText(file));
         Assert.Contains("original_name=\"mylevel\"", File.ReadAllText(file));
 
+        // A name typed in the submit box is cleaned, and the level is saved and sent under it.
+        Wait(2);
+        Menu("SubmitButton", "Submit");
+        Do("type my copy!", "wait 0.1");
+        Press(Center + "SubmitDialog/SubmitButton", "Submit");
+        Wait(0.1f);
+        string copy = Path.Combine(Application.persistentDataPath, "levelsLocal", "mycopy.xml");
+        Assert.Contains("level_id=\"1001\"", File.ReadAllText(copy));
+        Assert.Contains("original_name=\"mylevel\"", File.ReadAllText(copy));
+
         Wait(2);
         Menu("DeleteLevelButton", "DeleteLevel");
         Wait(1.5f);
-        Assert.False(File.Exists(file));
+        Assert.False(File.Exists(copy));
         Assert.Equal("mainMenu", Application.loadedLevelName);
         AssertNoErrors();
     }
@@ -118,7 +132,8 @@ public class DesignerJobTests : GameSession
         Environment.SetEnvironmentVariable("UNITY_PLATFORM", "WindowsEditor");
         OpenDesigner();
         string file = Path.Combine(Application.persistentDataPath, "levelsLocal", "keyed.xml");
-        Do("key S", "type keyed", "wait 0.1", "gui save", "wait 0.1");
+        // Letters typed while the box is open are no shortcuts.
+        Do("key S", "key L", "key D", "type keyed", "wait 0.1", "gui save", "wait 0.1");
         Assert.Single(ItemNames(file), "snake");
 
         AddItem(1);

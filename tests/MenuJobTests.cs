@@ -365,6 +365,17 @@ public class MenuJobTests : GameSession
         Do("drag 512 500 512 200", "wait 1");
         Assert.Equal(384, boxes.localPosition.y, 1);
 
+        // With every level unlocked, it opens again on the page of the last one.
+        foreach (int id in new[] { 2, 3 }.Concat(Enumerable.Range(101, 10)))
+        {
+            Saved("stars_" + id, 1);
+        }
+        Do("key Escape", "wait 1");
+        OpenChapter(1);
+        Press(Info + "unlocked/levelsButton", "ChooseLevelHandler");
+        Wait(1);
+        Assert.Equal(1152, boxes.localPosition.y, 1);
+
         Do("mouse down 512 576", "mouse up 512 576");
         Press(Center + "LevelChoice/LevelBoxes/LevelBox(Clone)#2");
         Wait(1);
@@ -382,6 +393,8 @@ public class MenuJobTests : GameSession
         Assert.Equal("v1.03", Text(SettingsPanel + "versionText"));
         Assert.Null(Find(SettingsPanel + "debugItems"));
         Assert.True(audioMgr.inst.audio.isPlaying);
+        audioMgr.inst.PlayAudio("wooshClip", 0.5f);
+        Assert.Equal("bgmClip", audioMgr.inst.audio.clip.name);
         Press(SettingsPanel + "ToggleSoundButton/Button", "ToggleSoundHandler");
         Press(SettingsPanel + "ToggleMusicButton/Button", "ToggleMusicHandler");
         Assert.Equal("sound fx: off", Text(SettingsPanel + "ToggleSoundButton/Button/text"));

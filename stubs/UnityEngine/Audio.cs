@@ -3,6 +3,8 @@ namespace UnityEngine
 {
     public sealed class AudioClip : Object
     {
+        // No samples are loaded, so a clip lasts no time.
+        public float length { get { return 0f; } }
     }
 
     public sealed class AudioSource : Behaviour
