@@ -42,15 +42,14 @@ public class audioMgr : MonoBehaviour
 	}
 	
 	public void EnsureMusicIsPlaying() {
+		// StopMusic's fade is cancelled, and the volume it lowered is set again, since only
+		// OffDaSound would restore it.
 		iTween.Stop(gameObject);
 		audio.volume = Settings.GetVal<float>("MusicVolume");
 		if (!audio.isPlaying) {
 			audio.clip = bgmClip;
 			audio.loop = true;
 			audio.Play();
-			// The volume is set again because StopMusic's fade leaves it at 0 until OffDaSound
-			// restores it.
-			audio.volume = Settings.GetVal<float>("MusicVolume");
 		}
 	}
 	
