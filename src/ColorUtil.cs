@@ -10,7 +10,6 @@ public class ColorUtil : MonoBehaviour {
 	/// Keys set twice keep the last value, so buttonForegroundUp ends as 525050.
 	/// </summary>
 	static ColorUtil() {
-		Dic = new Dictionary<string, Color>();
 		Dic = new Dictionary<string, Color> ();
 		Dic ["primaryText"] = ColorFromHex("ffa800");
 		Dic["background"] = ColorFromHex("d99c4d");

@@ -13,7 +13,7 @@ public class DebugIndicators : MonoBehaviour
 	bool showDebugIndicators;
 	GridManager gm;
 
-	public void ToggleIndocators()
+	public void ToggleIndicators()
 	{
 		// gm is fetched lazily because it is only needed once indicators are first toggled.
 		if (gm == null)
@@ -43,18 +43,18 @@ public class DebugIndicators : MonoBehaviour
 	/// </summary>
 	private void DrawIndicator(Transform parent, Pair pos, Color color)
 	{
-		GameObject obj = Instantiate(Resources.Load("block")) as GameObject;
-		obj.transform.parent = parent;
+		GameObject indicator = Instantiate(Resources.Load("block")) as GameObject;
+		indicator.transform.parent = parent;
 
-		obj.name = "pix";
+		indicator.name = "pix";
 
-		tk2dSprite sprite = obj.transform.FindChild("sprite").GetComponent<tk2dSprite>();
+		tk2dSprite sprite = indicator.transform.FindChild("sprite").GetComponent<tk2dSprite>();
 		sprite.color = color;
 		sprite.scale = new Vector3(0.2f, 0.2f, 1);
 
 		Vector3 screenPos = ScreenHelper.GridToScreenPosition(pos);
 		screenPos.z = -1;
-		obj.transform.localPosition = screenPos;
+		indicator.transform.localPosition = screenPos;
 	}
 
 
@@ -69,9 +69,9 @@ public class DebugIndicators : MonoBehaviour
 		{
 			Transform childTrans = viewTrans.GetChild(childIndex);
 			
-			GameObject obj = childTrans.gameObject;
+			GameObject child = childTrans.gameObject;
 			
-			if (obj.name == "pix")
+			if (child.name == "pix")
 			{
 				Destroy(childTrans.gameObject);
 			}
@@ -94,9 +94,9 @@ public class DebugIndicators : MonoBehaviour
 		}
 
 		//draw the anchors and blocks of every piece
-		foreach (int k in gm.CurrentCells.Keys)
+		foreach (int gridCoord in gm.CurrentCells.Keys)
 		{
-			Entity piece = gm.CurrentCells[k];
+			Entity piece = gm.CurrentCells[gridCoord];
 			
 			Pair ap = piece.AbsoluteAnchorPosition;
 			DrawIndicator(viewTrans, ap, Color.green);

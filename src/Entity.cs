@@ -36,7 +36,6 @@ public class Entity
     public Entity(XmlElement elem)
     {
         CellType = GetCellTypeFromString(elem.Attributes["name"].Value);
-        RelativeBlockPositions = new List<Pair>();
         Name = elem.Attributes["name"].Value + GetHashCode().ToString();
         AbsoluteAnchorPosition = PairFromString(elem.Attributes["pos"].Value);
         RelativeBlockPositions = new List<Pair>();

@@ -51,8 +51,8 @@ public class FacebookWrapper
 	
 	private static void ShowFacebookPostUI()
 	{
-		FacebookManager.dialogCompletedWithUrlEvent -= FacebookPostSuccess2;
-		FacebookManager.dialogCompletedWithUrlEvent += FacebookPostSuccess2;
+		FacebookManager.dialogCompletedWithUrlEvent -= FacebookPostSucceeded;
+		FacebookManager.dialogCompletedWithUrlEvent += FacebookPostSucceeded;
 		FacebookManager.dialogFailedEvent -= FacebookPostFailed;
 		FacebookManager.dialogFailedEvent += FacebookPostFailed;
 		FacebookManager.dialogDidNotCompleteEvent -= dialogDidNotCompleteEvent;
@@ -72,12 +72,12 @@ public class FacebookWrapper
 		callback(false, "dialogDidNotCompleteEvent");
 	}
 
-	static void FacebookPostFailed (string obj)
+	static void FacebookPostFailed (string error)
 	{		
 		callback(false, "FacebookPostFailed");
 	}
 
-	static void FacebookPostSuccess2(string msg)
+	static void FacebookPostSucceeded(string msg)
 	{
 		Debug.Log("RESULT: " + msg);
 		// Only a returned URL containing post_id counts as success; any other completed dialog is

@@ -7,8 +7,7 @@ public class FileSaveScript : DialogBase {
 	string filenameEditValue = string.Empty;
 	
 	public override void Show() {
-		string currentFilename = listManager.CurrentLevel.Filename;
-		filenameEditValue = currentFilename;
+		filenameEditValue = listManager.CurrentLevel.Filename;
 		
 		// A name still containing the designer start filename is treated as unnamed, so the field
 		// starts empty.

@@ -40,9 +40,9 @@ public class HelpDialogScript : DialogBase {
 		}
 	}
 	
-	void SetButtonImage(string s) {
+	void SetButtonImage(string spriteName) {
 		tk2dSprite sp = transform.FindChild("OKButton").FindChild("overlay").GetComponent<tk2dSprite>();
-		sp.spriteId = sp.GetSpriteIdByName(s);
+		sp.spriteId = sp.GetSpriteIdByName(spriteName);
 	}
 	
 	void ShowPage(string pageName) {

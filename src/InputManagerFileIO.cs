@@ -38,7 +38,7 @@ public class InputManagerFileIO : MonoBehaviour
 	{
 		if (!showFilenameControls && Input.GetKeyDown(KeyCode.P))
 		{
-			GetComponent<DebugIndicators>().ToggleIndocators();
+			GetComponent<DebugIndicators>().ToggleIndicators();
 		}
 		
 		// A plain S or L also fires while LeftControl is held, so Ctrl+S both opens the save box

@@ -50,7 +50,7 @@ public static class Loc {
 		}
 		
 		// otherwise fallback to provided string
-		return string.Format(Regex.Unescape(identifier.Substring(1 + identifier.IndexOf("|"))), args);
+		return string.Format(Regex.Unescape(identifier.Substring(separatorIndex + 1)), args);
 
 	}
 	/// <summary>

@@ -8,7 +8,7 @@ public static class Metrics
 	
 	static Metrics()
 	{
-		isLogging = true && !Settings.GetVal<bool>("DisableMetrics");
+		isLogging = !Settings.GetVal<bool>("DisableMetrics");
 		ver = Settings.GetVal<string>("AppVersion");
 	}
 	

@@ -15,10 +15,10 @@ public class MonoBehaviourEx : MonoBehaviour {
 		pendingActions[key] = action;
 		StartCoroutine( coWait( seconds, key) );
 	}
-	private IEnumerator coWait(float seconds, float name) {
+	private IEnumerator coWait(float seconds, float key) {
 		yield return new WaitForSeconds(seconds);
-		pendingActions[name]();
-		pendingActions.Remove(name);
+		pendingActions[key]();
+		pendingActions.Remove(key);
 	}
 
 	void ExecuteAction2() {

@@ -19,7 +19,7 @@ public class ScreenHelper : MonoBehaviour
 	/// <summary>
 	/// Native cell size in pixels, the width of one cell at scale 1.
 	/// </summary>
-	const float ee = 64;
+	const float NativeCellSize = 64;
 
 	static public Vector2 GridToScreenPosition(Pair pair)
 	{
@@ -48,18 +48,18 @@ public class ScreenHelper : MonoBehaviour
 		DrawingOffset = tk2dCamera.inst.ScaledResolution * 0.5f;
 
 		
-		float cellWidthInPixels = ee;
+		float cellWidthInPixels = NativeCellSize;
 		
 		//all scaling will be done by scaling down sprites.
 		//in this method, we just figure out what the native pixel units in
 		//the scene should be. 
-		SpriteScaler = cellWidthInPixels / ee;
+		SpriteScaler = cellWidthInPixels / NativeCellSize;
 		
 		CellSize = new Vector2(cellWidthInPixels, cellWidthInPixels);
 		
 		
 		//we're keeping unit size fixed at 64x64
-		CellSize = new Vector2(64, 64);
+		CellSize = new Vector2(NativeCellSize, NativeCellSize);
 
 
 
@@ -74,8 +74,8 @@ public class ScreenHelper : MonoBehaviour
 		//need to determine scaling based on the max amount of screen that we're willing to fill
 		//ideally, we want the scaling to come out all at once, but that'll be harder to
 		//control.
-		float factorX =  ((percentageOfScreenToFill.x * drawArea.x)) / (gridSize.x * ee);
-		float factorY =  ((percentageOfScreenToFill.y * drawArea.y)) / (gridSize.y * ee);
+		float factorX =  ((percentageOfScreenToFill.x * drawArea.x)) / (gridSize.x * NativeCellSize);
+		float factorY =  ((percentageOfScreenToFill.y * drawArea.y)) / (gridSize.y * NativeCellSize);
 		
 		factorX = Mathf.Min(factorX, Settings.GetVal<Vector2>("MaxScale").x);
 		factorY = Mathf.Min(factorY, Settings.GetVal<Vector2>("MaxScale").y);
@@ -106,8 +106,7 @@ public class ScreenHelper : MonoBehaviour
 		float yp = (ya * tk2dCamera.inst.ScaledResolution.y - ScreenHelper.LevelOffset.y) / (ScreenHelper.GlobalScaleFactor * ScreenHelper.CellSize.y);
 		int piecey = Mathf.RoundToInt(yp);
 		
-		Pair pos = new Pair(piecex, piecey);
-		return pos;
+		return new Pair(piecex, piecey);
 	}
 
 }

@@ -4,16 +4,16 @@ public class TwitterWrapper : MonoBehaviour
 {
 	private static System.Action<bool, string> callback;
 	private static string message;
-	static bool twitterIntialized = false;
+	static bool twitterInitialized = false;
 	
 	static void Init()
 	{		
-		if(!twitterIntialized)
+		if(!twitterInitialized)
 		{
 			// Init is guarded so the plugin is set up with the configured keys only once, before
 			// any login or post call.
 			TwitterAndroid.init(Settings.GetVal<string>("twitterConsumerKey"), Settings.GetVal<string>("twitterConsumerSecret"));
-			twitterIntialized=true;
+			twitterInitialized=true;
 		}
 	}
 	

@@ -67,7 +67,7 @@ public class audioMgr : MonoBehaviour
 		audio.volume = Settings.GetVal<float>("MusicVolume");
 	}
 	
-	public void PlayHitSound(int blockIndex) {
+	public void PlayHitSound(int pieceType) {
 		if (Settings.SoundsEnabled) {
 			AudioClip clip;
 			clip = dic["hitAudioClip"];
@@ -97,8 +97,8 @@ public class audioMgr : MonoBehaviour
 			AudioSource source = gameObject.AddComponent<AudioSource>();
 			source.clip = clip;
 			// The delay is given in samples at 44100 Hz, e.g. 0.5 s gives 22050.
-			ulong n = (ulong)(delay * 44100f);
-			source.Play(n);
+			ulong delayInSamples = (ulong)(delay * 44100f);
+			source.Play(delayInSamples);
 			Destroy(source, delay + clip.length);
 		}
 	}

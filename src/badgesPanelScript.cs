@@ -21,8 +21,7 @@ public class badgesPanelScript : MonoBehaviour {
         }
         // Badges are ordered by ascending bonus points.
         badgeTypes.Sort((x, y) => { 
-            var bd = BadgeManager.badges[x];
-            return bd.BonusPoints.CompareTo(BadgeManager.badges[y].BonusPoints);
+            return BadgeManager.badges[x].BonusPoints.CompareTo(BadgeManager.badges[y].BonusPoints);
         });
         
         badgeBoxes = new Dictionary<string, Transform>();

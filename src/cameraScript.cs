@@ -35,7 +35,7 @@ public class cameraScript : MonoBehaviour {
 		if (transform.FindChild("LowerLeftAnchor/earnings/earningsText") != null) {
 			Transform t = transform.FindChild("LowerLeftAnchor/earnings/earningsText");
 			if (t != null) {
-				Util.UpdateText(t.GetComponent<tk2dTextMesh>(), string.Format("{0}",ScoreManager.Savings.ToString()));
+				Util.UpdateText(t.GetComponent<tk2dTextMesh>(), ScoreManager.Savings.ToString());
 				iTween.ScaleBy(t.gameObject,iTween.Hash("amount",Vector3.one*1.2f,"time",0.3f,"looptype", "pingPongOnce"));
 			}
 		}
@@ -69,11 +69,10 @@ public class cameraScript : MonoBehaviour {
 
 	private void SetBackgroundForTransform(string postfix, Transform trans)
 	{
-		Transform t = trans;
-		if (t != null) {
-			tk2dBaseSprite bg = t.GetComponent<tk2dBaseSprite>();
-			bg.spriteId = bg.GetSpriteIdByName("background"+postfix);
-			bg.color = Color.white;
+		if (trans != null) {
+			tk2dBaseSprite sprite = trans.GetComponent<tk2dBaseSprite>();
+			sprite.spriteId = sprite.GetSpriteIdByName("background"+postfix);
+			sprite.color = Color.white;
 		}
 	}
 	

@@ -24,7 +24,7 @@ public class lineRendererTest : MonoBehaviour
 		{
 			// Twenty points spaced 20 units apart on a sine wave of amplitude 20, whose phase
 			// moves with time.
-			var pos = new Vector3(i * 20, 20 * Mathf.Sin((float)i + Time.time), 0);
+			var pos = new Vector3(i * 20, 20 * Mathf.Sin(i + Time.time), 0);
 			lineRenderer.SetPosition(i, pos);
 		}
 	}

@@ -31,7 +31,7 @@ public class newsPanelScript : MonoBehaviour {
 	
 	private void DownloadNews() {
 		string url = string.Format("{0}news.xml", Settings.cdnFolder);
-		StartCoroutine(NetUtil.coDownloadXmlFile(url, SaveNews));
+		StartCoroutine(NetUtil.coDownloadXmlFile(url, ShowNews));
 
 		isLoading = true;
 		// Sets up the panel with a fixed 300-unit height while loading; resized once the text is
@@ -39,7 +39,7 @@ public class newsPanelScript : MonoBehaviour {
 		scrollPanel.Initialize(extents, 300);
 	}
 	
-	private void SaveNews(string data) {
+	private void ShowNews(string data) {
         loadingText.renderer.enabled = false;
 
 		XmlDocument doc = new XmlDocument();
