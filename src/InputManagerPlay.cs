@@ -144,9 +144,9 @@ public class InputManagerPlay : MonoBehaviour
 			if (flickVector.x != 0 && flickVector.y != 0)
 			{
 				//check which axis has a bigger delta.
-				Vector2 size = new Vector2(x, y) - touchStartScreenLoc;
+				Vector2 screenDrag = new Vector2(x, y) - touchStartScreenLoc;
 				
-				if (Mathf.Abs(size.x) > Mathf.Abs(size.y))
+				if (Mathf.Abs(screenDrag.x) > Mathf.Abs(screenDrag.y))
 				{
 					flickVector.y = 0;
 				}

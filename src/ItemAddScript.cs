@@ -9,7 +9,7 @@ public class ItemAddScript : DialogBase {
 		public string SpriteName;
 		public CellType CellType;
 		public int TParam;
-		public SnakeEntity.DirectionConstraint Contraint;
+		public SnakeEntity.DirectionConstraint Constraint;
 	}
 	
 	List<Item> items;
@@ -77,12 +77,12 @@ public class ItemAddScript : DialogBase {
 		if (items[itemIndex].CellType == CellType.dud) {
 			sprite.color = Color.gray;
 		}
-		if (items[itemIndex].Contraint != SnakeEntity.DirectionConstraint.none) {
+		if (items[itemIndex].Constraint != SnakeEntity.DirectionConstraint.none) {
 			GameObject dir = Instantiate(Resources.Load("direction")) as GameObject;
-			dir.transform.parent = lbItem.transform.FindChild("Image").transform;
+			dir.transform.parent = lbItem.transform.FindChild("Image");
 			// Placed slightly in front of the image so the direction arrow draws on top.
 			dir.transform.localPosition = new Vector3(0f, 0f, -0.1f);
-			if (items[itemIndex].Contraint == SnakeEntity.DirectionConstraint.vertical) {
+			if (items[itemIndex].Constraint == SnakeEntity.DirectionConstraint.vertical) {
 				// The arrow sprite points horizontally by default and is turned 90 degrees for
 				// vertical.
 				dir.transform.localEulerAngles = new Vector3(0f, 0f, 90);
@@ -130,11 +130,11 @@ public class ItemAddScript : DialogBase {
 	
 	void ScaleSpriteToFitItemHeight(tk2dSprite sprite) {
 		// get the full width of the sprite, including compensating for scale
-		Vector2 bz = sprite.GetBounds().extents;
-		bool tall = bz.y > bz.x;
+		Vector2 extents = sprite.GetBounds().extents;
+		bool tall = extents.y > extents.x;
 		// Scales the longer half-extent to 40, e.g. extents 20 by 10 give factor 2, fitting the
 		// sprite in an 80-unit row.
-		float scaleFactor = tall ? 40f/bz.y : 40f/bz.x;
+		float scaleFactor = tall ? 40f/extents.y : 40f/extents.x;
 		sprite.scale = sprite.scale * scaleFactor;
 	}
 }

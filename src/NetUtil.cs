@@ -8,13 +8,13 @@ using System.Xml;
 
 public class NetUtil : MonoBehaviour {
 	public static void DownloadFileWithFallback(string absoluteUrl, string localFilename,Action<string> callback) {
-		tk2dCamera.inst.StartCoroutine(coBitchItUp(absoluteUrl,localFilename,callback)); 
+		tk2dCamera.inst.StartCoroutine(coDownloadFileWithFallback(absoluteUrl,localFilename,callback)); 
 	}
 	/// <summary>
 	/// Tries the URL twice, accepting only well-formed XML. On failure falls back to a local copy;
 	/// on success outside the web player saves it locally. The callback may get null.
 	/// </summary>
-	static IEnumerator coBitchItUp(string url,string fileDownloadLocalPath, Action<string> callback) {
+	static IEnumerator coDownloadFileWithFallback(string url,string fileDownloadLocalPath, Action<string> callback) {
 		string contents = null;
 		for(int i = 0; i < 2; i++) {
 			
@@ -69,7 +69,7 @@ public class NetUtil : MonoBehaviour {
 			}
 		}
 		var url = Path.Combine(Settings.cdnFolder,filename);
-		tk2dCamera.inst.StartCoroutine(coBitchItUp(url,filename,callback));
+		tk2dCamera.inst.StartCoroutine(coDownloadFileWithFallback(url,filename,callback));
 	}
 	public static IEnumerator coDownloadXmlFile(string url,  Action<string> callback) {
 		WWW w = new WWW(url);
@@ -131,17 +131,15 @@ public class NetUtil : MonoBehaviour {
 		// The salt setting is added to the value as integers before hashing, so 5 and salt 10 hash
 		// the text 15.
 		byte[] textBytes = UTF8Encoding.UTF8.GetBytes ((Settings.GetVal<int> ("SKey") + val).ToString (Settings.InvariantCulture));
-		var hashstring = new SHA1Managed ();
-		byte[] hash = hashstring.ComputeHash (textBytes);
-		string hashString = ByteArrayToString (hash);
-		return hashString;
+		var sha1 = new SHA1Managed ();
+		byte[] hash = sha1.ComputeHash (textBytes);
+		return ByteArrayToString (hash);
 	}
 	public static string GetHashNoSalt(string val) {
 		byte[] textBytes = UTF8Encoding.UTF8.GetBytes (val);
-		var hashstring = new SHA1Managed ();
-		byte[] hash = hashstring.ComputeHash (textBytes);
-		string hashString = ByteArrayToString (hash);
-		return hashString;
+		var sha1 = new SHA1Managed ();
+		byte[] hash = sha1.ComputeHash (textBytes);
+		return ByteArrayToString (hash);
 	}
 	/// <summary>
 	/// Lowercase hex, two characters per byte; a 20-byte SHA1 gives 40 characters.

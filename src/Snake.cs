@@ -7,7 +7,7 @@ using System.Collections;
 /// </summary>
 public class Snake : MonoBehaviourEx 
 {
-	public delegate void VoidDelgate();
+	public delegate void VoidDelegate();
 
 	public Vector3 SpriteOffsetFromAbsoluteGridPosition = Vector3.zero;
 
@@ -101,7 +101,7 @@ public class Snake : MonoBehaviourEx
 
 	}
 
-	public void Wriggle(VoidDelgate callback)
+	public void Wriggle(VoidDelegate callback)
 	{
 
 
@@ -190,9 +190,9 @@ public class Snake : MonoBehaviourEx
 			winface.gameObject.RotateBy(new Vector3(0, 0, angleDelta), 0.5f, 0, EaseType.linear);
 
 
-			GameObject obj = GameObject.Find("winEffect");
-			obj.transform.position = winface.position + new Vector3(0, 0, -0.1f);
-			obj.GetComponent<tk2dAnimatedSprite>().Play();
+			GameObject winEffect = GameObject.Find("winEffect");
+			winEffect.transform.position = winface.position + new Vector3(0, 0, -0.1f);
+			winEffect.GetComponent<tk2dAnimatedSprite>().Play();
 
 			audioMgr.inst.PlayAudio("piecePlaceClip");
 

@@ -54,7 +54,7 @@ public class SnakeEntity : Entity
         Id = int.Parse(elem.Attributes["id"].Value);
         if (elem.Attributes["c"] != null)
         {
-            directionConstraint = DirectionalContraintFromString(elem.Attributes["c"].Value);
+            directionConstraint = DirectionConstraintFromString(elem.Attributes["c"].Value);
         }
         AbsoluteAnchorPosition = PairFromString(elem.Attributes["pos"].Value);
         CreateSubBlocksFromType();
@@ -74,7 +74,7 @@ public class SnakeEntity : Entity
         }
     }
 
-    private DirectionConstraint DirectionalContraintFromString(string s)
+    private DirectionConstraint DirectionConstraintFromString(string s)
     {        
         switch(s)
         {
@@ -190,19 +190,19 @@ public class SnakeEntity : Entity
     /// </summary>
     public SnakeEntity Clone()
     {
-        var tmp = new SnakeEntity(CellType, Type);
-        tmp.AbsoluteAnchorPosition = AbsoluteAnchorPosition;
-        tmp.Color = Color;
-        tmp.Id = Id;
-        tmp.Name = Name;
-        tmp.Rotation = Rotation;
+        var clone = new SnakeEntity(CellType, Type);
+        clone.AbsoluteAnchorPosition = AbsoluteAnchorPosition;
+        clone.Color = Color;
+        clone.Id = Id;
+        clone.Name = Name;
+        clone.Rotation = Rotation;
 
-        tmp.RelativeBlockPositions = new List<Pair>();
+        clone.RelativeBlockPositions = new List<Pair>();
         foreach (var item in RelativeBlockPositions)
         {
-            tmp.RelativeBlockPositions.Add(item.Clone());
+            clone.RelativeBlockPositions.Add(item.Clone());
         }
-        return tmp;
+        return clone;
     }
 
     /// <summary>
@@ -210,25 +210,25 @@ public class SnakeEntity : Entity
     /// allowed. For example, a goal cell at (3,2) needs a snake cell whose offset plus anchor
     /// equals (3,2). Goal must be set or this throws.
     /// </summary>
-    public bool IsGoalFullfilled()
+    public bool IsGoalFulfilled()
     {
-        bool ret = true;
+        bool allCovered = true;
         foreach (var subB in Goal.RelativeBlockPositions)
         {
             Pair absPos = subB + Goal.AbsoluteAnchorPosition;
-            bool trace = false;
+            bool isCovered = false;
             foreach (var current in RelativeBlockPositions)
             {
                 Pair cPos = current + AbsoluteAnchorPosition;
                 if(absPos == cPos)
                 {
-                    trace = true;
+                    isCovered = true;
                     break;
                 }
             }
-            ret &= trace;
+            allCovered &= isCovered;
 
         }
-        return ret;
+        return allCovered;
     }
 }

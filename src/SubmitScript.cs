@@ -13,8 +13,7 @@ public class SubmitScript : DialogBase
 	private string levelNameEditValue = string.Empty;
 
 	public override void Show(){
-		string levelName = listManager.CurrentLevel.Filename;
-		levelNameEditValue = levelName;
+		levelNameEditValue = listManager.CurrentLevel.Filename;
 		// Designer start-file names are cleared so the player must type a real name instead of
 		// submitting the template name.
 		if (levelNameEditValue.Contains(Settings.DesignerLevelStartFilenameNoExt)) {

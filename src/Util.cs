@@ -9,8 +9,8 @@ public class Util {
         // The prefab must exist under Resources at this path and carry errorDialogScript on its
         // root.
         var dialogPrefab = Resources.Load("controls/ErrorDialog");
-        var o = UnityEngine.Object.Instantiate(dialogPrefab) as GameObject;
-        o.GetComponent<errorDialogScript>().ShowMessage(message, requireExit);
+        var dialog = UnityEngine.Object.Instantiate(dialogPrefab) as GameObject;
+        dialog.GetComponent<errorDialogScript>().ShowMessage(message, requireExit);
     }
 
     public static void Assert(bool condition) {
@@ -112,7 +112,7 @@ public class Util {
         textMesh.Commit();
     }
 	
-	public static string GetStrackTrace() {
+	public static string GetStackTrace() {
 		var stackTrace = new StackTrace();
 		var stackFrames = stackTrace.GetFrames();
 		var strings = new List<string>();

@@ -752,7 +752,7 @@ public class ViewScript : MonoBehaviourEx
             {
                 SnakeEntity snakeEnt = ent as SnakeEntity;
 
-                bool snakeWin = snakeEnt.IsGoalFullfilled();
+                bool snakeWin = snakeEnt.IsGoalFulfilled();
                 win &= snakeWin;
 
                 GameObject go = transform.FindChild(ent.Name).gameObject;

@@ -193,8 +193,8 @@ public class demoPanelScript : MonoBehaviourEx {
 		iTweenExtensions.MoveToLocal(block.gameObject, blockStartPos, .6f, 1f, EaseType.easeInOutBack, (o) => 
 		{
 			iTweenExtensions.ScaleTo(twinkle.gameObject, Vector3.one, .2f, 0, EaseType.linear, LoopType.pingPong);
-			tk2dSprite x = dude.GetComponent<tk2dSprite>();
-			x.spriteId = x.GetSpriteIdByName("supine_smile");
+			tk2dSprite dudeSprite = dude.GetComponent<tk2dSprite>();
+			dudeSprite.spriteId = dudeSprite.GetSpriteIdByName("supine_smile");
 		});
 		
 		

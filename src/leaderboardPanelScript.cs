@@ -22,7 +22,7 @@ public class leaderboardPanelScript : MonoBehaviour {
 	List<Entry> entries;
 	Vector3 extents;
 	BoardType currentBoardType;	
-	BoardType nextBT;
+	BoardType nextBoardType;
 	bool isLoading = false;
 	Rect textAreaRect;
 	Transform setNamePanel;
@@ -73,7 +73,7 @@ public class leaderboardPanelScript : MonoBehaviour {
 	}
 	
 	void RangeButtonHandler() {
-		DownloadLBData( nextBT );
+		DownloadLBData( nextBoardType );
 	}
 
 	
@@ -117,8 +117,8 @@ public class leaderboardPanelScript : MonoBehaviour {
 		
 		// Cycles daily to weekly to all-time and back; the button shows the next board, not the
 		// current one.
-		nextBT = (BoardType)((1+(int)currentBoardType) % 3);
-		Util.UpdateText(boardTypeButtonText, GetBoardTypeDisplayName(nextBT) );
+		nextBoardType = (BoardType)((1+(int)currentBoardType) % 3);
+		Util.UpdateText(boardTypeButtonText, GetBoardTypeDisplayName(nextBoardType) );
 	}
 	
 	void SaveLBData(string data) {

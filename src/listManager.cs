@@ -200,18 +200,16 @@ public static class listManager
 	
 	public static void LoadLevelsForCurrentChapter(string manifestText)
 	{
-		string text = manifestText;
-		
 		Levels.Clear();
 		
 		XmlDocument doc = new XmlDocument();
 		// With the resolver cleared, the manifest cannot pull in external entities or DTDs while
 		// loading.
 		doc.XmlResolver = null;
-		doc.Load(new System.IO.StringReader(text));
+		doc.Load(new System.IO.StringReader(manifestText));
 		
 		// Ordinals start at 1 and follow document order, not level id.
-		int x = 1;
+		int ordinal = 1;
 		var nodes = doc.SelectNodes("levels/level");
 		foreach (XmlNode node in nodes)
 		{
@@ -227,7 +225,7 @@ public static class listManager
 				Filename = string.Format("{0}_{1}", id, node.Attributes["hash"].Value),
 				Folder = Settings.LevelsDownloadFolder,
 				Id = id,
-				OrdinalInList = x++,			
+				OrdinalInList = ordinal++,			
 				BestMoves = int.Parse(node.Attributes["best"].Value),
 				Solution = solution
 			});

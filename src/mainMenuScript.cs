@@ -37,7 +37,7 @@ public class mainMenuScript : MonoBehaviourEx {
                 Settings.PanelToJumpTo = null;
             }
 
-            panelScript.DeactiveOtherPanels("PlainMenu");
+            panelScript.DeactivateOtherPanels("PlainMenu");
 
             // Shows after a short delay, presumably so other panels finish their Start
             // registration in panelScript.Panels first.
@@ -57,7 +57,7 @@ public class mainMenuScript : MonoBehaviourEx {
             
             startTime = Time.time;
             panelScript.Panels["SplashScreen"].Show2();
-            panelScript.DeactiveOtherPanels("SplashScreen");
+            panelScript.DeactivateOtherPanels("SplashScreen");
             
             Step1_GetGlobaManifest();
             DoBootMetrics();

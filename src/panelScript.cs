@@ -53,7 +53,7 @@ public class panelScript : MonoBehaviourEx {
         }
     }
     
-    public static void DeactiveOtherPanels(string caller) {
+    public static void DeactivateOtherPanels(string caller) {
         foreach (string key in Panels.Keys) {
             if (key != caller) {
                 Panels[key].gameObject.SetActive(false);
@@ -85,7 +85,7 @@ public class panelScript : MonoBehaviourEx {
         gameObject.SetActive(true);
             
         if (doFade) {
-            StartCoroutine(coDakKine());
+            StartCoroutine(coWashTransition());
         }
         else {
             doTransition();
@@ -93,7 +93,7 @@ public class panelScript : MonoBehaviourEx {
 
     }
     
-    private IEnumerator coDakKine() {
+    private IEnumerator coWashTransition() {
         // Fades a full-screen wash in, swaps the panel while it covers the screen, then fades it
         // out; each half takes delay seconds.
         Transform wash = GameObject.Find("tk2dCamera/CenterAnchor/transitionWash").transform;

@@ -48,7 +48,7 @@ public class progressIndicatorScript : MonoBehaviour
         
         // Example: leftX 100 and oneStarCount 20 give xPerMove 10, so 5 moves puts the indicator
         // at -50; the Min clamps it at the right end after 20 moves.
-        float endPos = (float)moveCount * xPerMove - leftX;
+        float endPos = moveCount * xPerMove - leftX;
         
         endPos = Mathf.Min(leftX, endPos);
         AnimateIndicatorToX(endPos);
@@ -101,26 +101,26 @@ public class progressIndicatorScript : MonoBehaviour
     /// </summary>
     public void SetHudStarNumbers()
     {
-        int minScoreForAnyStar = listManager.CurrentLevel.BestMoves;
+        int bestMoves = listManager.CurrentLevel.BestMoves;
 
-        threeStarCount = minScoreForAnyStar;
-        twoStarCount = Mathf.CeilToInt((float)minScoreForAnyStar * 1.5f);
+        threeStarCount = bestMoves;
+        twoStarCount = Mathf.CeilToInt(bestMoves * 1.5f);
         
-        oneStarCount = minScoreForAnyStar * 2;
+        oneStarCount = bestMoves * 2;
         listManager.CurrentLevel.MovesNeededForTwoStars = twoStarCount;
         listManager.CurrentLevel.MovesNeededForThreeStars = threeStarCount;
 
-        var ipTranform = tk2dCamera.inst.transform.Find("TopCenterAnchor/ProgressIndicator");
+        var progressIndicatorTrans = tk2dCamera.inst.transform.Find("TopCenterAnchor/ProgressIndicator");
 
-        leftX = ipTranform.FindChild("bar").GetComponent<tk2dSprite>().GetBounds().extents.x;
+        leftX = progressIndicatorTrans.FindChild("bar").GetComponent<tk2dSprite>().GetBounds().extents.x;
 
-        var indicatorTranform = ipTranform.FindChild("moveIndicator");
-        Vector3 indLocPos = indicatorTranform.localPosition;
+        var indicatorTrans = progressIndicatorTrans.FindChild("moveIndicator");
+        Vector3 indLocPos = indicatorTrans.localPosition;
         indLocPos.x = -leftX;
-        indicatorTranform.localPosition = indLocPos;
+        indicatorTrans.localPosition = indLocPos;
 
         // A BestMoves of 0 makes oneStarCount 0, and this divides by zero.
-        xPerMove = leftX * 2 / (float)oneStarCount;
+        xPerMove = leftX * 2 / oneStarCount;
         moveIndicatorTrans = tk2dCamera.inst.transform.Find("TopCenterAnchor/ProgressIndicator/moveIndicator");
         previousMoveCount = -1;
         
@@ -142,32 +142,32 @@ public class progressIndicatorScript : MonoBehaviour
         if (halfInterval == quarterInterval)
             twoLocalPos.x = leftX * 0.5f;
         else
-            twoLocalPos.x = leftX / (float) threeStarCount * (twoStarCount - threeStarCount);
+            twoLocalPos.x = leftX / threeStarCount * (twoStarCount - threeStarCount);
 
         twoStar.localPosition = twoLocalPos;
     }
 
     public void SetHudStarPositions()
     {
-        var ipTranform = tk2dCamera.inst.transform.Find("TopCenterAnchor/ProgressIndicator");
-        leftX = ipTranform.FindChild("bar").GetComponent<tk2dSprite>().GetBounds().extents.x;
+        var progressIndicatorTrans = tk2dCamera.inst.transform.Find("TopCenterAnchor/ProgressIndicator");
+        leftX = progressIndicatorTrans.FindChild("bar").GetComponent<tk2dSprite>().GetBounds().extents.x;
 
-        var tfIndicator = ipTranform.FindChild("moveIndicator");
-        Vector3 indLocPos = tfIndicator.localPosition;
+        var indicatorTrans = progressIndicatorTrans.FindChild("moveIndicator");
+        Vector3 indLocPos = indicatorTrans.localPosition;
         indLocPos.x = -leftX;
-        tfIndicator.localPosition = indLocPos;
+        indicatorTrans.localPosition = indLocPos;
 
-        oneStar = ipTranform.FindChild("1star");
+        oneStar = progressIndicatorTrans.FindChild("1star");
         indLocPos = oneStar.localPosition;
         indLocPos.x = leftX;
         oneStar.localPosition = indLocPos;
 
-        twoStar = ipTranform.FindChild("2stars");
+        twoStar = progressIndicatorTrans.FindChild("2stars");
         indLocPos = twoStar.localPosition;
         indLocPos.x = leftX * 0.5f;
         twoStar.localPosition = indLocPos;
 
-        threeStar = ipTranform.FindChild("3stars");
+        threeStar = progressIndicatorTrans.FindChild("3stars");
         indLocPos = threeStar.localPosition;
         indLocPos.x = 0;
         threeStar.localPosition = indLocPos;
@@ -188,10 +188,10 @@ public class progressIndicatorScript : MonoBehaviour
         var indicatorClip = moveIndicatorTrans.animation["indicatorMove"].clip;
         indicatorClip.ClearCurves();
 
-        AnimationCurve curveX = AnimationCurve.Linear(0, moveIndicatorTrans.transform.localPosition.x, animTime, targetX);
+        AnimationCurve curveX = AnimationCurve.Linear(0, moveIndicatorTrans.localPosition.x, animTime, targetX);
         indicatorClip.SetCurve("", typeof(Transform), "localPosition.x", curveX);
 
-        AnimationCurve curveY = AnimationCurve.Linear(0, moveIndicatorTrans.transform.localPosition.y, animTime, moveIndicatorTrans.transform.localPosition.y);
+        AnimationCurve curveY = AnimationCurve.Linear(0, moveIndicatorTrans.localPosition.y, animTime, moveIndicatorTrans.localPosition.y);
         indicatorClip.SetCurve("", typeof(Transform), "localPosition.y", curveY);
 
         if (moveIndicatorTrans.animation.isPlaying)

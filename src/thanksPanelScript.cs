@@ -10,7 +10,7 @@ public class thanksPanelScript : MonoBehaviour {
 
 	bool touchDown;
 	Vector3 startLocation;
-	Vector3 mapStartLocation;
+	Vector3 panelStartLocation;
 	Vector3 lastContactPos;
 	float inputSpeedMagnitude;
 
@@ -96,7 +96,7 @@ public class thanksPanelScript : MonoBehaviour {
 		if(phase == TouchPhase.Began) {
 			touchDown = true;
 			startLocation = cur;
-			mapStartLocation = panel.localPosition;
+			panelStartLocation = panel.localPosition;
 		} else if(phase == TouchPhase.Moved && touchDown){
 			diff = cur - startLocation;
 			inputSpeedMagnitude = (cur - lastContactPos).magnitude;
@@ -131,7 +131,7 @@ public class thanksPanelScript : MonoBehaviour {
 		} else {
 			diff.x = 0f;
 			diff.z = 0f;
-			pos = mapStartLocation + diff;
+			pos = panelStartLocation + diff;
 			
 			// Dragging clamps strictly between start and top limit; only momentum may overshoot by
 			// the bounce margin.

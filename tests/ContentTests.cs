@@ -116,6 +116,6 @@ public class ContentTests : IDisposable
 
 	static bool Solved(GridManager gm)
 	{
-		return gm.entities.Values.OfType<SnakeEntity>().Where(e => e.CellType == CellType.snake).All(s => s.IsGoalFullfilled());
+		return gm.entities.Values.OfType<SnakeEntity>().Where(e => e.CellType == CellType.snake).All(s => s.IsGoalFulfilled());
 	}
 }
