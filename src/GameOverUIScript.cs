@@ -9,7 +9,7 @@ public class GameOverUIScript : MonoBehaviourEx {
 	Transform bubbleText;
 	List<string> messages;
 	ViewScript view;
-	bool canNavigated;
+	bool canNavigate;
 	
 	string[] niceJobPhrases = new string[] {
 		"$GameOver.greatjob|great job!",
@@ -59,13 +59,13 @@ public class GameOverUIScript : MonoBehaviourEx {
 		StartCoroutine(coRunSpeechBubble());
 		// Set after the bubble starts so the next and retry buttons respond only once per
 		// completion.
-		canNavigated = true;
+		canNavigate = true;
 	}
 	
 	void TryAgain() {
-		if (!canNavigated) { return; }
+		if (!canNavigate) { return; }
 		// cancel any lingering effects
-		canNavigated = false;
+		canNavigate = false;
 		view.gameObject.GetComponent<winnerShowScript>().CancelCurrentEffect();
 		StopAllCoroutines();
 		view.TryAgainType = TryAgainType.fromGameOver;
@@ -97,9 +97,9 @@ public class GameOverUIScript : MonoBehaviourEx {
 	}
 	
 	void GoToNextLevel() {
-		if (!canNavigated) { return; }
+		if (!canNavigate) { return; }
 		// cancel any lingering effects
-		canNavigated = false;
+		canNavigate = false;
 		view.gameObject.GetComponent<winnerShowScript>().CancelCurrentEffect();
 		StopAllCoroutines();
 		
@@ -117,7 +117,7 @@ public class GameOverUIScript : MonoBehaviourEx {
 	
 	private void SetupMessages() {
 		int moveCount = GameObject.Find("View").GetComponent<ViewScript>().MoveCount;
-		int windebt = 0;
+		int winsEarned = 0;
 		messages.Clear();
 		
 		LevelInfo levelInfo = listManager.CurrentLevel;
@@ -174,7 +174,7 @@ public class GameOverUIScript : MonoBehaviourEx {
 				wins = Settings.GetVal<int>("1StarAward");
 			}
 			
-			windebt += wins;
+			winsEarned += wins;
 			
 			// message
 			string msg;
@@ -203,13 +203,13 @@ public class GameOverUIScript : MonoBehaviourEx {
 		
 		// Savings are updated before the total text is read so the label includes this level's
 		// earnings.
-		ScoreManager.AddToSavings(windebt);
+		ScoreManager.AddToSavings(winsEarned);
 		RegisterHighScoreWith3rdPartyProviders(ScoreManager.GrossSavings);
 		
 		Util.UpdateText(transform.FindChild("frame/text/progressText").GetComponent<tk2dTextMesh>(), 
 			Loc.T("$GameOver.progress|level {0} of {1}", (1 + listManager.LevelIndex), listManager.Levels.Count));
 		Util.UpdateText(transform.FindChild("frame/text/coinsEarnedText").GetComponent<tk2dTextMesh>(), 
-			Loc.T("$GameOver.earned|earned: {0} W", windebt));
+			Loc.T("$GameOver.earned|earned: {0} W", winsEarned));
 		Util.UpdateText(transform.FindChild("frame/text/totalCoinsText").GetComponent<tk2dTextMesh>(), 
 			Loc.T("$GameOver.total|total: {0} W", ScoreManager.Savings));
 	}

@@ -100,9 +100,9 @@ public class HudScript : MonoBehaviourEx
 		
 		Metrics.LevelEvent("hud_button_try_again");
 		
-		winnerShowScript winSHowScreen = view.GetComponent<winnerShowScript>();
+		winnerShowScript winnerShow = view.GetComponent<winnerShowScript>();
 		// Retry is ignored while the win screen is up.
-		if (!winSHowScreen.enabled)
+		if (!winnerShow.enabled)
 		{
 			view.TryAgainType = TryAgainType.fromPlayScreen;
 
@@ -162,9 +162,9 @@ public class HudScript : MonoBehaviourEx
 			HudPlayPauseButton.SetActive(true);
 			
 			
-			tk2dSprite ps = HudPlayPauseButton.transform.FindChild("overlay").GetComponent<tk2dSprite>();
-			int playSpriteId = ps.GetSpriteIdByName("play_overlay");
-			int pauseSpriteId = ps.GetSpriteIdByName("pause_overlay");
+			tk2dSprite overlaySprite = HudPlayPauseButton.transform.FindChild("overlay").GetComponent<tk2dSprite>();
+			int playSpriteId = overlaySprite.GetSpriteIdByName("play_overlay");
+			int pauseSpriteId = overlaySprite.GetSpriteIdByName("pause_overlay");
 			
 			
 			HudMenuButton.SetActive(true);
@@ -175,13 +175,13 @@ public class HudScript : MonoBehaviourEx
 			// undo and add swap the same way.
 			if (view.GameState == GameState.designing)
 			{
-				ps.spriteId = playSpriteId;
+				overlaySprite.spriteId = playSpriteId;
 				HudUndoButton.SetActive(false);
 				HudAddButton.SetActive(true);
 			}
 			else if (view.GameState == GameState.playing)
 			{
-				ps.spriteId = pauseSpriteId;
+				overlaySprite.spriteId = pauseSpriteId;
 				HudUndoButton.SetActive(true);
 				HudAddButton.SetActive(false);
 			}

@@ -73,10 +73,10 @@ public class LevelLoader
 
         // Each entity writes its own attributes. Snakes, goals and duds add type, rotation, id and
         // constraint.
-        foreach (Entity elem in gm.entities.Values)
+        foreach (Entity entity in gm.entities.Values)
         {
             XmlElement entityXml = doc.CreateElement("item");
-            elem.WriteDataToXmlNode(entityXml);
+            entity.WriteDataToXmlNode(entityXml);
             doc.DocumentElement.AppendChild(entityXml);
         }
         doc.Save(path);

@@ -86,13 +86,13 @@ public class ListBox : MonoBehaviour
             curItem.transform.localPosition = new Vector3(0, i * -itemHeight, -0.1f);
             items.Add(curItem);
 
-            object[] tmp = new object[2];
-            tmp[0] = curItem;
-            tmp[1] = i;
+            object[] messageArgs = new object[2];
+            messageArgs[0] = curItem;
+            messageArgs[1] = i;
 
             // Receives object[] {itemGameObject, index}; rows are spaced itemHeight apart going
             // down.
-            TargetObject.SendMessage(SetItemMessageName, tmp); // these messages force itself to initialize the children.
+            TargetObject.SendMessage(SetItemMessageName, messageArgs); // these messages force itself to initialize the children.
         }
 
         // Example: 10 rows of 40 with panelHalfHeight 100 gives a topLimit of 300, the highest
@@ -234,13 +234,13 @@ public class ListBox : MonoBehaviour
 
                 if (index >= 0)
                 {
-                    object[] tmp = new object[2];
+                    object[] messageArgs = new object[2];
 
-                    tmp[0] = items[index];
-                    tmp[1] = index;
+                    messageArgs[0] = items[index];
+                    messageArgs[1] = index;
 
                     if (!string.IsNullOrEmpty(SelectedMessageName))
-                        TargetObject.SendMessage(SelectedMessageName, tmp);
+                        TargetObject.SendMessage(SelectedMessageName, messageArgs);
                 }
             }
             else

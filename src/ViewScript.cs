@@ -1304,7 +1304,7 @@ public class ViewScript : MonoBehaviourEx
 
         GetComponent<winnerShowScript>().enabled = true;
 
-        GetComponent<winnerShowScript>().CoallesceBlocks();
+        GetComponent<winnerShowScript>().CoalesceBlocks();
 
         SwapOutGameOverUIBringInView();
 

@@ -9,7 +9,7 @@ using System;
 /// </summary>
 public class badgePopupScript : MonoBehaviourEx
 {
-	private float minDislayTime = 2;
+	private float minDisplayTime = 2;
 	static public bool isShowing = false;
 	static private Action callback;
 	static private Queue<string> badgesToAward = new Queue<string>();
@@ -31,7 +31,7 @@ public class badgePopupScript : MonoBehaviourEx
 		}
 	}
 	
-	static private void QueueBadgeAward(string badge, bool isRepeateable)
+	static private void QueueBadgeAward(string badge, bool isRepeatable)
 	{
 		if (!BadgeManager.badges.ContainsKey(badge)) {
 			Debug.LogError("Badge not found:  " + badge);
@@ -39,7 +39,7 @@ public class badgePopupScript : MonoBehaviourEx
 		string key = Settings.BadgeSaveKeyPrefix+badge;
 		// The saved key is set when the badge is queued, not when it is shown, so a one-time badge
 		// is never queued twice even if its popup has not appeared yet.
-		if (isRepeateable || !PlayerSafePrefs.HasKey(key)) {
+		if (isRepeatable || !PlayerSafePrefs.HasKey(key)) {
 			badgesToAward.Enqueue(badge);
 			PlayerSafePrefs.SetInt(key, 42);
 			Metrics.CustomEvent("badge awarded: " + badge);
@@ -72,8 +72,8 @@ public class badgePopupScript : MonoBehaviourEx
 
 	private static void ShowNextBadgeFromQueue()
 	{
-		GameObject g = Instantiate(Resources.Load("badgePopUp")) as GameObject;
-		g.GetComponent<badgePopupScript>().Show(badgesToAward.Dequeue());
+		GameObject popup = Instantiate(Resources.Load("badgePopUp")) as GameObject;
+		popup.GetComponent<badgePopupScript>().Show(badgesToAward.Dequeue());
 	}
 	
 	
@@ -114,7 +114,7 @@ public class badgePopupScript : MonoBehaviourEx
 				PlayerSafePrefs.SetInt(Settings.HasLeftARatingKey, 42);
 				print ("copmleted transation!!!");
 			}
-			else if (!isClosing && !IsMouseOverButton() && (Time.time-startTime) > minDislayTime) {
+			else if (!isClosing && !IsMouseOverButton() && (Time.time-startTime) > minDisplayTime) {
 				isClosing = true;
 				closeButtonHandler();
 			}

@@ -39,7 +39,7 @@ public class difficultyChoicePanelScript : MonoBehaviourEx {
 	
 	void OnBeforeShow()
 	{
-		// Resets scale, alpha and position because SetDifficult leaves the chosen button enlarged
+		// Resets scale, alpha and position because SetDifficulty leaves the chosen button enlarged
 		// fourfold and its labels hidden.
 		easyButton.localScale = Vector3.one;
 		mediumButton.localScale = Vector3.one;
@@ -68,7 +68,7 @@ public class difficultyChoicePanelScript : MonoBehaviourEx {
 			mediumButton.GetComponent<tk2dButton>().enabled = false;
 			hardButton.GetComponent<tk2dButton>().enabled = false;
 		} else {
-			SetRandomMEssageText();
+			SetRandomMessageText();
 		}
 
 		// Message is hidden here and faded in once the fox has slid on screen.
@@ -180,22 +180,22 @@ public class difficultyChoicePanelScript : MonoBehaviourEx {
 	}
 
 	void EasyHandler() {
-		SetDifficult(0);
+		SetDifficulty(0);
 	}
 	
 	void MediumHandler() {
 		if (Settings.HasTutorialBeenViewed) {
-			SetDifficult(1);
+			SetDifficulty(1);
 		}
 	}
 	
 	void HardHandler() {
 		if (Settings.HasTutorialBeenViewed) {
-			SetDifficult(2);
+			SetDifficulty(2);
 		}
 	}
 	
-	void SetDifficult(int difficulty) {
+	void SetDifficulty(int difficulty) {
 		PlayerSafePrefs.SetInt(Settings.LastChosenDifficultyKey, difficulty);
 		Transform t;
 
@@ -238,7 +238,7 @@ public class difficultyChoicePanelScript : MonoBehaviourEx {
 		});
 	}
 	
-	void SetRandomMEssageText() {
+	void SetRandomMessageText() {
 		string messageText = messages[ Random.Range(0, messages.Length)];
 		Util.UpdateText(message, messageText);
 	}

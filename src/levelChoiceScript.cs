@@ -80,7 +80,7 @@ public class levelChoiceScript : MonoBehaviourEx {
 
         for (int i = 0; i < listManager.Levels.Count; ++i) {
             int page = Mathf.FloorToInt((float)i / (float)levelsPerPage);
-            int subidx = i % (int)levelsPerPage;
+            int subidx = i % levelsPerPage;
 
             int row = Mathf.FloorToInt((float)subidx / (float)colCount);
             int col = subidx % colCount;
@@ -91,14 +91,13 @@ public class levelChoiceScript : MonoBehaviourEx {
             // Each page sits one full screen height below the previous one, so paging is a pure
             // vertical shift by vres.
             float y = -1 * (vres * page + totalVertPad + row * vertSpacing);
-            go.transform.localPosition = new Vector3(x, y, -0);
+            go.transform.localPosition = new Vector3(x, y, 0);
 
             tk2dButton button = go.GetComponent<tk2dButton>();
             button.ButtonPressedEvent += levelButtonPressed;
 
             tk2dTextMesh text = go.transform.FindChild("name").GetComponent<tk2dTextMesh>();
-            string txt = (i + 1).ToString();
-            Util.UpdateText(text, txt);
+            Util.UpdateText(text, (i + 1).ToString());
 
             LevelInfo li = listManager.Levels[i];
             levelBoxScript levelBox = go.GetComponent<levelBoxScript>();
@@ -112,7 +111,7 @@ public class levelChoiceScript : MonoBehaviourEx {
 
         indexOfLastPage = (listManager.Levels.Count - 1) / levelsPerPage;
         // Integer division already floors, so the page is the one holding the last unlocked level.
-        int goToPage = Mathf.FloorToInt((float)(indexOfLastUnlockedLevel / levelsPerPage));
+        int goToPage = indexOfLastUnlockedLevel / levelsPerPage;
 
         GotoPage(goToPage);
 
@@ -176,33 +175,33 @@ public class levelChoiceScript : MonoBehaviourEx {
             return;
 
         Vector3 fingerLoc = Vector3.zero;
-        TouchPhase finterPhase = TouchPhase.Canceled;
+        TouchPhase fingerPhase = TouchPhase.Canceled;
 
         // The first touch wins over the mouse; mouse state is mapped onto touch phases so both
         // share one path.
         if (Input.touches.Length > 0) {
             fingerLoc = Input.touches[0].position;
-            finterPhase = Input.touches[0].phase;
+            fingerPhase = Input.touches[0].phase;
         } else {
             
             fingerLoc = Input.mousePosition;
             if (Input.GetMouseButtonDown(0)) {
-                finterPhase = TouchPhase.Began;
+                fingerPhase = TouchPhase.Began;
             }
             else if (Input.GetMouseButtonUp(0)) {
-                finterPhase = TouchPhase.Ended;
+                fingerPhase = TouchPhase.Ended;
             }
             else {
-                finterPhase = TouchPhase.Moved;
+                fingerPhase = TouchPhase.Moved;
             }
         }
 
-        if (finterPhase==TouchPhase.Began) {
+        if (fingerPhase==TouchPhase.Began) {
             startLocation = fingerLoc;
             touchDown = true;
             levelBoxesStartLocation = levelBoxesTrans.localPosition;
         }
-        else if (finterPhase==TouchPhase.Moved && touchDown) {
+        else if (fingerPhase==TouchPhase.Moved && touchDown) {
             Vector3 movement = fingerLoc - startLocation;
             // Only vertical drag moves the grid.
             movement.x = 0;
@@ -211,7 +210,7 @@ public class levelChoiceScript : MonoBehaviourEx {
             levelBoxesTrans.localPosition = levelBoxesStartLocation + movement;
             latestMovement = movement.magnitude;
         }
-        else if (finterPhase==TouchPhase.Ended) {
+        else if (fingerPhase==TouchPhase.Ended) {
             touchDown = false;
             
             Vector3 movement = fingerLoc - startLocation;

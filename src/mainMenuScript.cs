@@ -59,11 +59,11 @@ public class mainMenuScript : MonoBehaviourEx {
             panelScript.Panels["SplashScreen"].Show2();
             panelScript.DeactivateOtherPanels("SplashScreen");
             
-            Step1_GetGlobaManifest();
+            Step1_GetGlobalManifest();
             DoBootMetrics();
             Util.SetupGlobalErrorHandler();
 
-            DoCustomExternalInitizations();
+            DoCustomExternalInitializations();
             CopyBakedInLevelsLocal();
         }
         
@@ -85,7 +85,7 @@ public class mainMenuScript : MonoBehaviourEx {
         Metrics.CustomEvent(url);
     }
 
-    private void DoCustomExternalInitizations() {
+    private void DoCustomExternalInitializations() {
         if (Settings.IsKongregate) {
             GameObject go = Instantiate(Resources.Load("external/KongregateProxy")) as GameObject;
             go.name = "KongregateProxy";
@@ -98,7 +98,7 @@ public class mainMenuScript : MonoBehaviourEx {
         }
     }
 
-    private void Step1_GetGlobaManifest() {
+    private void Step1_GetGlobalManifest() {
         string url = string.Format("{0}/startup?version={1}&format=xml",
             Settings.GetVal<string>("WebAppLocation"),
             Settings.GetVal<string>("AppVersion"));

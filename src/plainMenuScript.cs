@@ -119,11 +119,11 @@ public class plainMenuScript : MonoBehaviourEx {
 		fox.transform.localScale = Vector3.zero;
 		fox.ScaleTo(Vector3.one, 0.3f, 1f, EaseType.easeOutBack);
 
-		Vector3 endPos = gamename_rockPos;
+		Vector3 startPos = gamename_rockPos;
 		// Start 200 units past the right edge of the scaled screen, then ease back to the saved
 		// spot.
-		endPos.x = tk2dCamera.inst.ScaledResolution.x + 200f;
-		gamename_rock.transform.localPosition = endPos;
+		startPos.x = tk2dCamera.inst.ScaledResolution.x + 200f;
+		gamename_rock.transform.localPosition = startPos;
 
 		gamename_rock.MoveToLocal(gamename_rockPos, 0.3f, 0.3f, EaseType.easeOutBack, (o)=>{
 		});
@@ -132,9 +132,9 @@ public class plainMenuScript : MonoBehaviourEx {
 		iTween.MoveBy(gamename_rock, iTween.Hash("amount", new Vector3(70f, 0f, 0f), "time", 1.2f, "delay", 0f, "easetype", "easeInOutQuad", "looptype", "pingPong"));
 		iTween.MoveBy(gamename_slide, iTween.Hash("amount", new Vector3(-70f, 0f, 0f), "time", 1.2f, "delay", 0f, "easetype", "easeInOutQuad", "looptype", "pingPong"));
 
-		endPos = gamename_slidePos;
-		endPos.x = -1f * tk2dCamera.inst.ScaledResolution.x - 200f;
-		gamename_slide.transform.localPosition = endPos;
+		startPos = gamename_slidePos;
+		startPos.x = -1f * tk2dCamera.inst.ScaledResolution.x - 200f;
+		gamename_slide.transform.localPosition = startPos;
 		gamename_slide.MoveToLocal(gamename_slidePos, 0.3f, 0.4f, EaseType.easeOutBack, (o)=>{
 		});
 		// Delay 0.4 s so the play button pulse starts near the end of its own 0.5 s-delayed
@@ -147,34 +147,34 @@ public class plainMenuScript : MonoBehaviourEx {
 				));
 		});
 
-		endPos = playButtonPos;
-		endPos.y = -1f * tk2dCamera.inst.ScaledResolution.y - 100f;
-		playButton.transform.localPosition = endPos;
+		startPos = playButtonPos;
+		startPos.y = -1f * tk2dCamera.inst.ScaledResolution.y - 100f;
+		playButton.transform.localPosition = startPos;
 		playButton.MoveToLocal(playButtonPos, 0.3f, 0.5f, EaseType.easeOutBack, (o)=>{
 		});
 
-		endPos = badgesButtonPos;
-		endPos.x = Settings.ScaledRes.x + 100f;
-		badgesButton.transform.localPosition = endPos;
+		startPos = badgesButtonPos;
+		startPos.x = Settings.ScaledRes.x + 100f;
+		badgesButton.transform.localPosition = startPos;
 		badgesButton.MoveToLocal(badgesButtonPos, 0.3f, 0.7f, EaseType.easeOutBack, (o)=>{
 		});
 
-		endPos = newsButtonPos;
+		startPos = newsButtonPos;
 		// This start offset and the coins one use ScaledRes.y, not x, unlike the other buttons.
-		endPos.x = -1f * Settings.ScaledRes.y - 100f;
-		newsButton.transform.localPosition = endPos;
+		startPos.x = -1f * Settings.ScaledRes.y - 100f;
+		newsButton.transform.localPosition = startPos;
 		newsButton.MoveToLocal(newsButtonPos, 0.3f, 0.6f, EaseType.easeOutBack, (o)=>{
 		});
 
-		endPos = settingsButtonPos;
-		endPos.x = -1f * tk2dCamera.inst.ScaledResolution.x - 100f;
-		settingsButton.transform.localPosition = endPos;
+		startPos = settingsButtonPos;
+		startPos.x = -1f * tk2dCamera.inst.ScaledResolution.x - 100f;
+		settingsButton.transform.localPosition = startPos;
 		settingsButton.MoveToLocal(settingsButtonPos, 0.3f, 0.8f, EaseType.easeOutBack, (o)=>{
 		});
 
-		endPos = coinsButtonPos;
-		endPos.x = Settings.ScaledRes.y + 100f;
-		coinsButton.transform.localPosition = endPos;
+		startPos = coinsButtonPos;
+		startPos.x = Settings.ScaledRes.y + 100f;
+		coinsButton.transform.localPosition = startPos;
 		coinsButton.MoveToLocal(coinsButtonPos, 0.3f, 0.9f, EaseType.easeOutBack, (o)=>{
 		});
 

@@ -33,7 +33,7 @@ public class teacherScript : MonoBehaviourEx {
         // update references
         view = GetComponent<ViewScript>();
         handTrans = transform.FindChild("hand");
-        ((Transform) handTrans.FindChild("sprite")).renderer.enabled = false;
+        handTrans.FindChild("sprite").renderer.enabled = false;
 
         // initialize buttons
         hintButtons = GameObject.Find("hintButtons");
@@ -55,7 +55,7 @@ public class teacherScript : MonoBehaviourEx {
         // enable it
         StartCoroutine(coShowHint());
 
-        iTweenExtensions.ScaleBy(GameObject.Find("showingHintsText"), Vector3.one * (float)1.2, 0.6f, 0f, EaseType.easeOutBack, LoopType.pingPong);
+        iTweenExtensions.ScaleBy(GameObject.Find("showingHintsText"), Vector3.one * 1.2f, 0.6f, 0f, EaseType.easeOutBack, LoopType.pingPong);
     }
 
     private IEnumerator coShowHint() {
@@ -72,12 +72,12 @@ public class teacherScript : MonoBehaviourEx {
         // display the solution
         steps = listManager.CurrentLevel.Solution.Split('|');
 
-        // hit position starts at 0.
+        // hint position starts at 0.
         hintPos = 0;
         // Cleared here so that input handlers are accepted again after the previous sequence
         // locked them.
         isShowingSteps = false;
-        UpdateHitCountText();
+        UpdateHintCountText();
     }
 
     void ExitHintModeHandler() {
@@ -110,7 +110,7 @@ public class teacherScript : MonoBehaviourEx {
         if (isShowingSteps)
             return;
 
-        // Guards the step index. Once the index reaches the end, UpdateHitCountText has set the
+        // Guards the step index. Once the index reaches the end, UpdateHintCountText has set the
         // lock and scheduled a reload.
         if (hintPos >= steps.Length)
             return;
@@ -123,11 +123,11 @@ public class teacherScript : MonoBehaviourEx {
         // kick off the coroutine
         StartCoroutine(coShowHintMove(steps[hintPos]));
 
-        // update hit count
+        // update hint count
         hintPos++;
     }
 
-    void UpdateHitCountText() {
+    void UpdateHintCountText() {
         if (hintPos < steps.Length) {
             // Shown as 1-based. For example, hintPos 0 of 3 steps displays "1 of 3".
             var text = string.Format("{0} of {1}", hintPos + 1, steps.Length);
@@ -197,7 +197,7 @@ public class teacherScript : MonoBehaviourEx {
         // only update this when it's hint mode
         // it will be 'false' when it's not hint mode
         if (injectMove) {
-            UpdateHitCountText();
+            UpdateHintCountText();
         }
     }
 

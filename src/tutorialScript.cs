@@ -13,7 +13,7 @@ public class tutorialScript : MonoBehaviour {
     void Start() {
         view = GetComponent<ViewScript>();
         handTrans = transform.FindChild("hand");
-        ((Transform) handTrans.FindChild("sprite")).renderer.enabled = false;
+        handTrans.FindChild("sprite").renderer.enabled = false;
 
         avatar = GameObject.Find("adude").GetComponent<avatarController>();
     }
@@ -38,7 +38,7 @@ public class tutorialScript : MonoBehaviour {
 
         float duration = 0.9f;
         // 64 units past the right edge. Moving by -offscreenX lands the fox at x=0.
-        var offscreenX = (float)1f * (tk2dCamera.inst.ScaledResolution.x + 64);
+        var offscreenX = tk2dCamera.inst.ScaledResolution.x + 64;
         foxTrans.localPosition = new Vector3(offscreenX, -311f, -1f);
 
         // go
@@ -180,8 +180,8 @@ public class tutorialScript : MonoBehaviour {
         }
 
         var goalLabel = Instantiate(Resources.Load("ArrowLabel")) as GameObject;
-        var text2 = goalLabel.transform.FindChild("text").GetComponent<tk2dTextMesh>();
-        Util.UpdateText(text2, Loc.T("$tutorial.goal|goal!"), 0.7f);
+        var goalText = goalLabel.transform.FindChild("text").GetComponent<tk2dTextMesh>();
+        Util.UpdateText(goalText, Loc.T("$tutorial.goal|goal!"), 0.7f);
         goalLabel.transform.parent = transform;
 
         // Relies on the tutorial level having an object named goal_1.

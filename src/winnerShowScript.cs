@@ -35,7 +35,7 @@ public class winnerShowScript : MonoBehaviourEx {
 	/// now. Must run before ExplodeAll or coTransitionToGameOver, since InitEffects walks
 	/// blockInfos.
 	/// </summary>
-	public void CoallesceBlocks() {
+	public void CoalesceBlocks() {
 		blockInfos = GridManager.Instance.entities.Values.ToList()
 		    .ConvertAll<BlockInfo>(delegate(Entity ent) {
 				var bi = new BlockInfo() {
@@ -141,8 +141,8 @@ public class winnerShowScript : MonoBehaviourEx {
 		if(currentEffect == EffectName.coallesce && blockInfos != null) {
 			// With the 0.75 s duration, 0.3 s in gives t 0.4, so a block is 40 percent of the way
 			// from start to final position.
-			if(deltaTime < coallesceDuration) {
-				float t = Mathf.Clamp01((float)(deltaTime/coallesceDuration));
+			if(deltaTime < coalesceDuration) {
+				float t = Mathf.Clamp01((float)(deltaTime/coalesceDuration));
 				for(int i = 0; i < blockInfos.Count;i++) {
 					BlockInfo bi = blockInfos[i];
 					var newLocPos = Vector3.Lerp(bi.startPosition,bi.finalPosition,t);
@@ -283,7 +283,7 @@ public class winnerShowScript : MonoBehaviourEx {
 	/// <summary>
 	/// Seconds for blocks to fly in.
 	/// </summary>
-	float coallesceDuration = 0.75f;
+	float coalesceDuration = 0.75f;
 	double startTime;
 	ViewScript view;
 #endregion
