@@ -263,45 +263,45 @@ static public class Settings
 	/// An existing key keeps its runtime type; setting a different type throws. A new key is added
 	/// with whatever type it is given.
 	/// </summary>
-	static public void SetVal(string key, object obj)
+	static public void SetVal(string key, object value)
 	{
 		if (!initialized) {
 			Init();
 		}
-		if (settings.ContainsKey(key) && settings[key].GetType() != obj.GetType()) {
-			throw new InvalidOperationException(string.Format("type mismatch in Settings setter: {0} => {1}",key, obj.ToString()));
+		if (settings.ContainsKey(key) && settings[key].GetType() != value.GetType()) {
+			throw new InvalidOperationException(string.Format("type mismatch in Settings setter: {0} => {1}",key, value.ToString()));
 		}
-		settings[key] = obj;
+		settings[key] = value;
 	}
 		
 	/// <summary>
 	/// Parses with the invariant culture so a decimal point parses the same on every device locale.
 	/// Any typeString other than int, float or string is ignored without notice.
 	/// </summary>
-	static public void UpdateValFromString(string key, string objString, string typeString)
+	static public void UpdateValFromString(string key, string valueString, string typeString)
 	{
 		switch(typeString) {
 		case "int":
-			int i = int.Parse(objString, System.Globalization.CultureInfo.InvariantCulture);
+			int i = int.Parse(valueString, System.Globalization.CultureInfo.InvariantCulture);
 			SetVal(key, i);
 			Debug.Log(string.Format("Set int {0} => {1}", key, i));
 			break;
 		case "float":
-			float f = float.Parse(objString, System.Globalization.CultureInfo.InvariantCulture);
+			float f = float.Parse(valueString, System.Globalization.CultureInfo.InvariantCulture);
 			SetVal(key, f);
 			Debug.Log(string.Format("Set float {0} => {1}", key, f));
 			break;
 		case "string":
-			SetVal(key, objString);
-			Debug.Log(string.Format("Set string {0} => {1}", key, objString));
+			SetVal(key, valueString);
+			Debug.Log(string.Format("Set string {0} => {1}", key, valueString));
 			break;
 		}
 	}
 	
-	static public void AppendMoveCountToUpload(int i)
+	static public void AppendMoveCountToUpload(int moveCount)
 	{
 		// Entries are "levelId:count" joined by "|", e.g. "7:12|8:30".
-		MoveCountToUpload += string.Format("{0}{1}:{2}",string.IsNullOrEmpty(MoveCountToUpload)?string.Empty:"|",listManager.CurrentLevel.Id,i);
+		MoveCountToUpload += string.Format("{0}{1}:{2}",string.IsNullOrEmpty(MoveCountToUpload)?string.Empty:"|",listManager.CurrentLevel.Id,moveCount);
 	}
 	
 	static public string Username

@@ -413,7 +413,7 @@ public class ViewScript : MonoBehaviourEx
 
         tk2dSprite sprite = go.GetComponent<tk2dSprite>();
 
-        string texName = GetTexureNameForSnake(entity);
+        string texName = GetTextureNameForSnake(entity);
 
 
         if (entity.CellType == CellType.goal)
@@ -539,15 +539,13 @@ public class ViewScript : MonoBehaviourEx
         }
     }
 
-    string GetTexureNameForSnake(Entity ent)
+    string GetTextureNameForSnake(Entity ent)
     {
         SnakeEntity snakeEnt = ent as SnakeEntity;
 
         // The sprite name is built from the snake type, for example type 3 gives "block_3". Goals
         // add "_goal" and shadows add "_shadow".
-        string texName = "block_" + snakeEnt.Type.ToString();
-        
-        return texName;
+        return "block_" + snakeEnt.Type.ToString();
     }
 
     Vector2 GetSpriteOffsetForMultiblockEntity(Entity ent)
@@ -571,13 +569,13 @@ public class ViewScript : MonoBehaviourEx
         // The sprite is centred on the midpoint of the occupied cells' bounding box. For example,
         // cells at x = 2 and x = 4 give a midpoint of 3.0, and at x = 2 and x = 3 they give 2.5,
         // so the returned offset is this midpoint minus the anchor position, in screen units.
-        float xdiff = (minX + maxX) * 0.5f;
-        float ydiff = (minY + maxY) * 0.5f;
+        float centerX = (minX + maxX) * 0.5f;
+        float centerY = (minY + maxY) * 0.5f;
 
-        xdiff *= ScreenHelper.CellSize.x;
-        ydiff *= ScreenHelper.CellSize.y;
+        centerX *= ScreenHelper.CellSize.x;
+        centerY *= ScreenHelper.CellSize.y;
 
-        Vector2 vec = new Vector2(xdiff, ydiff);
+        Vector2 vec = new Vector2(centerX, centerY);
 
         return vec - ScreenHelper.GridToScreenPosition(ent.AbsoluteAnchorPosition);
 
@@ -655,17 +653,17 @@ public class ViewScript : MonoBehaviourEx
 
     public void UpdateSpriteOffsetForCurrentSnake()
     {
-        movingSnake.SpriteOffsetFromAbsoluteGridPosition = (Vector3)GetSpriteOffsetForMultiblockEntity(movingSnakeEntity);
+        movingSnake.SpriteOffsetFromAbsoluteGridPosition = GetSpriteOffsetForMultiblockEntity(movingSnakeEntity);
     }
 
     void TestSpritePosition()
     {
         if ( Settings.IsWindows )
         {
-            Vector2 vec1 = GetSpriteOffsetForMultiblockEntity(movingSnakeEntity);
-            Vector2 vec2 = movingSnake.SpriteOffsetFromAbsoluteGridPosition;
+            Vector2 expectedOffset = GetSpriteOffsetForMultiblockEntity(movingSnakeEntity);
+            Vector2 actualOffset = movingSnake.SpriteOffsetFromAbsoluteGridPosition;
 
-            if (Mathf.Abs(Mathf.Abs(vec1.x) - Mathf.Abs(vec2.x)) > 1 || Mathf.Abs(Mathf.Abs(vec1.y) - Mathf.Abs(vec2.y)) > 1)
+            if (Mathf.Abs(Mathf.Abs(expectedOffset.x) - Mathf.Abs(actualOffset.x)) > 1 || Mathf.Abs(Mathf.Abs(expectedOffset.y) - Mathf.Abs(actualOffset.y)) > 1)
             {
                 throw new ApplicationException("position is wrong");
             }
@@ -845,7 +843,7 @@ public class ViewScript : MonoBehaviourEx
 
     void DoRockSpray()
     {
-        Vector3 vec = movingSnake.transform.localPosition;
+        Vector3 sprayPos = movingSnake.transform.localPosition;
      
         tk2dSprite sprite = movingSnake.GetComponent<tk2dSprite>();
 
@@ -859,31 +857,31 @@ public class ViewScript : MonoBehaviourEx
         }
         
 
-        Vector3 vec2 = Vector3.zero;
+        Vector3 edgeOffset = Vector3.zero;
 
         if (currentDir == Dir.w)
         {
-            vec2 = new Vector3(-extents.x, 0, 0);
+            edgeOffset = new Vector3(-extents.x, 0, 0);
 
         }
         else if (currentDir == Dir.n)
         {
-            vec2 = new Vector3(0, extents.y, 0);
+            edgeOffset = new Vector3(0, extents.y, 0);
         }
         else if (currentDir == Dir.e)
         {
-            vec2 = new Vector3(extents.x, 0, 0);
+            edgeOffset = new Vector3(extents.x, 0, 0);
         }
         else // (currentDir == Dir.s)
         {
-            vec2 = new Vector3(0, -extents.y, 0);
+            edgeOffset = new Vector3(0, -extents.y, 0);
         }
 
-        vec += vec2;
+        sprayPos += edgeOffset;
 
-        vec += new Vector3(0, 0, -0.1f);
+        sprayPos += new Vector3(0, 0, -0.1f);
 
-        transform.FindChild("sprayRocks").localPosition = vec;
+        transform.FindChild("sprayRocks").localPosition = sprayPos;
 
         for (int i = 0; i < 5; i++)
         {
@@ -943,17 +941,17 @@ public class ViewScript : MonoBehaviourEx
         }
         else
         {
-            Entity ent2 = new Entity
+            Entity newBlock = new Entity
                               {
                                   CellType = CellType.block,
                                   AbsoluteAnchorPosition = loc.Clone(),
                                   RelativeBlockPositions = new List<Pair>()
                               };
-            ent2.AbsoluteAnchorPosition = loc;
-            gm.entities.Add(ent2.Name, ent2);
-            ent2.RelativeBlockPositions.Add(Pair.Zero);
-            gm.WriteEntityToCell(loc, ent2);
-            CreateBlockVisual(ent2, Color.white);
+            newBlock.AbsoluteAnchorPosition = loc;
+            gm.entities.Add(newBlock.Name, newBlock);
+            newBlock.RelativeBlockPositions.Add(Pair.Zero);
+            gm.WriteEntityToCell(loc, newBlock);
+            CreateBlockVisual(newBlock, Color.white);
         }
 
         Settings.IsDirty = true;
@@ -1103,8 +1101,8 @@ public class ViewScript : MonoBehaviourEx
 
         tk2dSlicedSprite boundary = boundaryTrans.GetComponent<tk2dSlicedSprite>();
 
-        float width = (0 + Settings.BoundaryWidth) * ScreenHelper.CellSize.x;
-        float height = (0 + Settings.BoundaryHeight) * ScreenHelper.CellSize.y;
+        float width = Settings.BoundaryWidth * ScreenHelper.CellSize.x;
+        float height = Settings.BoundaryHeight * ScreenHelper.CellSize.y;
 
         boundary.dimensions = new Vector2(width, height);
 
@@ -1159,9 +1157,7 @@ public class ViewScript : MonoBehaviourEx
             return false;
         }
 
-        SnakeEntity snakeEnt = null;
-
-        snakeEnt = gm.levelLoader.AddSnakeToBoard(tParam);
+        SnakeEntity snakeEnt = gm.levelLoader.AddSnakeToBoard(tParam);
 
         if (snakeEnt != null)
         {
@@ -1178,9 +1174,7 @@ public class ViewScript : MonoBehaviourEx
 
     public bool AddDudToBoard(CellType cellType, int tParam, SnakeEntity.DirectionConstraint constraint)
     {
-        SnakeEntity snakeEnt = null;
-
-        snakeEnt = gm.levelLoader.AddDudToBoard(tParam);
+        SnakeEntity snakeEnt = gm.levelLoader.AddDudToBoard(tParam);
 
 
         if (snakeEnt != null)
@@ -1465,7 +1459,7 @@ public class ViewScript : MonoBehaviourEx
         {
             Transform dustBall = snakeTrails[i];
 
-            float param = (float)i / (float) numSnakeTrails;
+            float param = (float)i / numSnakeTrails;
 
             Vector3 pos = Vector3.Lerp(start, finish, param);
             pos.x += 10 * UnityEngine.Random.value;
@@ -1512,10 +1506,10 @@ public class ViewScript : MonoBehaviourEx
         if ( isTimerRunning && !Settings.IsDesignMode && listManager.CurrentChapter != null)
         {
             isTimerRunning = false;
-            float diff = Time.time - chapterTimerStart;
+            float elapsedSeconds = Time.time - chapterTimerStart;
             // Time is rounded to whole minutes per session, so a session shorter than 30 seconds
             // adds 0 and one of 90 seconds adds 2.
-            int minutes = Mathf.RoundToInt(diff / 60.0f);
+            int minutes = Mathf.RoundToInt(elapsedSeconds / 60.0f);
             listManager.CurrentChapter.PlayTimeInMinutes += minutes;
             print("StopChapterTimer: added " + minutes);
         }

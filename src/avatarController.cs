@@ -93,8 +93,8 @@ public class avatarController : MonoBehaviourEx
         // Example: 1+2+5+3+5+5 = 21, so Random.Range(0, 21) yields 0..20 and a handstand has a 1
         // in 21 chance.
         sumOfWeights = 0;
-        foreach (var val in praiseActionWeights.Values)
-            sumOfWeights += val;
+        foreach (var weight in praiseActionWeights.Values)
+            sumOfWeights += weight;
 
         startPos = transform.localPosition;
         recentlyPerformedActions = new Queue<FoxAction>();
@@ -200,8 +200,8 @@ public class avatarController : MonoBehaviourEx
                 DoSleep();
                 break;
             // These two have no custom motion and use their enum name as the clip name.
-            case avatarController.FoxAction.smile:
-            case avatarController.FoxAction.thumbsup:
+            case FoxAction.smile:
+            case FoxAction.thumbsup:
                 DoGeneric(action);
                 break;
             default:

@@ -292,7 +292,7 @@ public class chapterMapScript : MonoBehaviourEx
 		ChapterNodeClickHandler(button.GetComponent<chapterBoxScript>());
 	}
 
-	void ChapterNodeClickHandler(chapterBoxScript chapterBoxScript)
+	void ChapterNodeClickHandler(chapterBoxScript chapterBox)
 	{
 		// A tap that ends a drag of more than 40 pixels is treated as scrolling, not a selection.
 		if (gestureSize.magnitude > 40.0f)
@@ -304,8 +304,8 @@ public class chapterMapScript : MonoBehaviourEx
 
 		audioMgr.inst.PlayAudio("wooshClip");
 
-		ChapterInfo chapInfo = chapterBoxScript.chapterInfo;
-		int index = chapterBoxScript.indexInList;
+		ChapterInfo chapInfo = chapterBox.chapterInfo;
+		int index = chapterBox.indexInList;
 
 		selectedChapter = chapInfo;
 
@@ -341,21 +341,20 @@ public class chapterMapScript : MonoBehaviourEx
 		}
 		
 		// get xml data
-		int req = Settings.GetVal<int>("chapterUnlockPrice");
+		int unlockPrice = Settings.GetVal<int>("chapterUnlockPrice");
 		
 		// Savings equal to the price count as enough.
-		bool isEnough = ScoreManager.Savings >= req;
+		bool isEnough = ScoreManager.Savings >= unlockPrice;
 		
 		if (!chapInfo.IsUnlocked)
 		{
 			Util.UpdateText(lockedTrans.FindChild("status"), string.Format("price: {0} W\nyou have: {1} W",
-				req, ScoreManager.Savings));
+				unlockPrice, ScoreManager.Savings));
 
 			Transform feedback = lockedTrans.FindChild("savingsNotEnough/feedback");
 			feedback.renderer.enabled = false;
 
-			bool isPreviousChapterCompleted = chapterBoxScript.isPreviousChapterCompleted;
-			bool shouldAllowChapterUnlock = isPreviousChapterCompleted;
+			bool shouldAllowChapterUnlock = chapterBox.isPreviousChapterCompleted;
 
 			string prevChapNotDoneMessage = "please complete previous chapter first!\n\nNeed help? Use the hints!";
 			Util.UpdateText(prevChapNotDone.FindChild("message"), prevChapNotDoneMessage);
@@ -394,7 +393,7 @@ public class chapterMapScript : MonoBehaviourEx
 	private void UpdateStatisticsText()
 	{
 		var labels = unlockedTrans.FindChild("statsLeft");
-		var num = unlockedTrans.FindChild("statsRight");
+		var values = unlockedTrans.FindChild("statsRight");
 
 		Util.UpdateText(labels, "level progress:\nstars progress:\nhints used/left:\nplay time:");
 
@@ -415,7 +414,7 @@ public class chapterMapScript : MonoBehaviourEx
 
 		var text = string.Format("{0}\n{1}\n{2}\n{3}", levelsText, starsText, hintsText, playTime);
 
-		Util.UpdateText(num, text);
+		Util.UpdateText(values, text);
 	}
 
 	private void HideInfoPanel()
@@ -448,10 +447,10 @@ public class chapterMapScript : MonoBehaviourEx
 
 	void UnlockChapterHandler()
 	{
-		int req = Settings.GetVal<int>("chapterUnlockPrice");
+		int unlockPrice = Settings.GetVal<int>("chapterUnlockPrice");
 		// Does not check savings itself; it relies on the panel offering this button only when
 		// isEnough held.
-		ScoreManager.AddToSavings(-req);
+		ScoreManager.AddToSavings(-unlockPrice);
 		selectedChapter.IsUnlocked = true;
 		Metrics.CustomEvent(string.Format("chapter {0} bought", selectedChapter.Id));
 
@@ -508,10 +507,10 @@ public class chapterMapScript : MonoBehaviourEx
 			listManager.ChapterIndex = listManager.Chapters.IndexOf(selectedChapter);
 
 			// The required manifest version is read from settings under a per-chapter key.
-			string latestLevelsManifestVersionForChapter = "latestLevelsManifestVersionForChapter_" + selectedChapter.Id;
+			string manifestVersionKey = "latestLevelsManifestVersionForChapter_" + selectedChapter.Id;
 			NetUtil.GetLatestFileVersion(
 				listManager.CurrentLevelsManifestName,
-				Settings.GetVal<string>(latestLevelsManifestVersionForChapter),
+				Settings.GetVal<string>(manifestVersionKey),
 				ProcessManifestCallback);
 		}
 	}
@@ -540,9 +539,9 @@ public class chapterMapScript : MonoBehaviourEx
 		return stars;
 	}
 
-	public void ProcessManifestCallback(string s)
+	public void ProcessManifestCallback(string manifestText)
 	{
-		if (string.IsNullOrEmpty(s))
+		if (string.IsNullOrEmpty(manifestText))
 		{
 			Util.ShowFatalErrorDialog("Unable to load level list from service", false);
 			chapterButtonPressed = false;
@@ -550,7 +549,7 @@ public class chapterMapScript : MonoBehaviourEx
 		}
 
 		listManager.Levels.Clear();
-		listManager.LoadLevelsForCurrentChapter(s);
+		listManager.LoadLevelsForCurrentChapter(manifestText);
 
 		// write level list data into prefs per-chapter
 		string levelIdsString = string.Join("|", listManager.Levels.ConvertAll(li =>
@@ -569,9 +568,7 @@ public class chapterMapScript : MonoBehaviourEx
 			listManager.Levels[0].StarsPR = 0;
 		}
 
-		bool isWebPlayer = Settings.IsWebPlayer;
-
-		if (isWebPlayer)
+		if (Settings.IsWebPlayer)
 		{
 			GoToLevelChoice();
 		}
@@ -735,10 +732,10 @@ public class chapterMapScript : MonoBehaviourEx
 		if (Input.GetMouseButton(0))
 		{
 			BoxCollider infoPanelCollider = infoPanel.GetComponent<BoxCollider>();
-			Ray inputPos = tk2dCamera.inst.camera.ScreenPointToRay(Input.mousePosition);
+			Ray inputRay = tk2dCamera.inst.camera.ScreenPointToRay(Input.mousePosition);
 			RaycastHit hit;
 			// Any press that misses the panel's collider hides it, even one starting a new drag.
-			bool touchedPanel = infoPanelCollider.Raycast(inputPos, out hit, 100000000.0f);
+			bool touchedPanel = infoPanelCollider.Raycast(inputRay, out hit, 100000000.0f);
 
 			if(!touchedPanel)
 			{
